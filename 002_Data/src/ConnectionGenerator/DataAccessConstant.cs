@@ -1,0 +1,7 @@
+namespace RenlaRa.DataAccessLayer
+{
+    public class AccessorType
+    {
+        public const string SQL_SERVER = "SQLServer";
+    }
+}

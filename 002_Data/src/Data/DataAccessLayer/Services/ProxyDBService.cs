@@ -1,0 +1,9 @@
+namespace RenlaRa.DataAccessLayer.Services
+{
+    class ProxyDBService
+    {
+        public ProxyDBService()
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace RenlaRa.DataAccessLayer
+{
+    class ColumnSuffix
+    {
+        public const string KeyParam = "_KeyParam";
+    }
+}

@@ -1,0 +1,10 @@
+namespace RenlaRa.Common
+{
+	public class CommonDelegates
+	{
+		public static WarningDelegate OnWarning;
+		public CommonDelegates()
+		{
+		}
+	}
+}

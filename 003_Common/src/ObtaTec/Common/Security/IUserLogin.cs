@@ -1,0 +1,7 @@
+namespace Talvavo.Common.Security
+{
+	public interface IUserLogin
+	{
+		IUser AuthenticateUser(string userId, string password);
+	}
+}

@@ -1,0 +1,7 @@
+namespace Talvavo.Common.UI
+{
+	public interface IFrameSubDecorator
+	{
+		void Decorate(object obj, string title, string imageURL);
+	}
+}

@@ -1,0 +1,7 @@
+namespace Talvavo.Common.UI
+{
+	public interface IFrameWindowSubDecorator
+	{
+		void Decorate(object obj, string title, string imageURL);
+	}
+}

@@ -1,0 +1,9 @@
+using RenlaRa.BusinessLayer;
+
+namespace RenlaRa.PresentationLayer
+{
+    public interface IEditPage : IPage
+    {
+        BusinessObjectPaper GetBOPaper();
+    }
+}
