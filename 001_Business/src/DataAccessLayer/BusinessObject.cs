@@ -7,6 +7,7 @@ using RenlaRa.Logging;
 using RenlaRa.Utils;
 using RenlaRa.DataAccessLayer;
 using RenlaRa.Common;
+using Configurations = RenlaRa.DataAccessLayer.Configurations;
 
 namespace RenlaRa.BusinessLayer
 {

@@ -1,3 +1,5 @@
+using System.Configuration;
+
 namespace RenlaRa.EntityDefinition.Configurations
 {
 	public class Keys
@@ -6,5 +8,30 @@ namespace RenlaRa.EntityDefinition.Configurations
 		public const string VIEW_PREFIX = "ViewPrefix";
 		public const string ENTITY_DEFINITION_PATH = "EntityDefinitionPath";
 
+	}
+}
+
+namespace RenlaRa.EntityDefinition.Configurations
+{
+	public class Provider
+	{
+		public static string XMLN
+		{
+			get { return ConfigurationSettings.AppSettings[Keys.XMLN]; }
+		}
+
+		public static string ViewPrefix
+		{
+			get
+			{
+				string viewPrefix = ConfigurationSettings.AppSettings[Keys.VIEW_PREFIX];
+				return viewPrefix == null ? "" : viewPrefix;
+			}
+		}
+
+		public static string EntityDefinitionPath
+		{
+			get { return ConfigurationSettings.AppSettings[Keys.ENTITY_DEFINITION_PATH]; }
+		}
 	}
 }

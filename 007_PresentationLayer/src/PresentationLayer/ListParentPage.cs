@@ -166,7 +166,7 @@ namespace RenlaRa.PresentationLayer
 						bool isFilter = false;
 						string propertyName;
 
-						propertyName = StringProcessor.LeftTrim(allKeys, "f_", ref isFilter);
+						propertyName = StringProcessor.LeftTrim(allKeys, "f_", out isFilter);
 						if (isFilter)
 						{
 							bol[propertyName] = Request.QueryString[allKeys];

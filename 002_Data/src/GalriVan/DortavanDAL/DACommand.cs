@@ -188,10 +188,10 @@ namespace RenlaRa.DataAccessLayer
 
                 if (!m_fields.Contains(fieldName))
                 {
-                    fieldName = StringProcessor.RightTrim(fieldName, "__toCond", ref isFromCondition);
+                    fieldName = StringProcessor.RightTrim(fieldName, "__toCond", out isFromCondition);
                     if (!isFromCondition)
                     {
-                        fieldName = StringProcessor.RightTrim(fieldName, "__fromCond", ref isToCondition);
+                        fieldName = StringProcessor.RightTrim(fieldName, "__fromCond", out isToCondition);
                         if (!isToCondition)
                             Logger.Write(new Exception(string.Format("[UC] field name [{0}] is not defined", fieldName)));
                         else

@@ -1,4 +1,4 @@
-namespace Talvavo.Utils.Configurations
+namespace RenlaRa.Utils.Configurations
 {
 	/// <summary>
 	/// Summary description for Keys.

@@ -1,6 +1,6 @@
 using System.Configuration;
 
-namespace Talvavo.Utils.Configurations
+namespace RenlaRa.Utils.Configurations
 {
 	/// <summary>
 	/// Summary description for Provider.

@@ -5,9 +5,9 @@ using System.Text;
 using System.Reflection;
 using System.CodeDom.Compiler;
 using Microsoft.CSharp;
-using Talvavo.Logging;
+using RenlaRa.Logging;
 
-namespace Talvavo.Utils
+namespace RenlaRa.Utils
 {
 	/// <summary>
 	/// Summary description for CSharpAssemblyCreator.

@@ -1,6 +1,6 @@
 using System.Data;
 
-namespace Talvavo.Utils
+namespace RenlaRa.Utils
 {
 	/// <summary>
 	/// Summary description for DataAccessorUtil.
@@ -31,6 +31,24 @@ namespace Talvavo.Utils
 				clonedParam.Value								= orginalParam.Value;
 				clonedShell.Parameters.Add( clonedParam );
 			}
+		}
+
+		/// <summary>
+		/// Copy all the properties of parameter into another.
+		/// </summary>
+		/// <param name="source">Source Parameter</param>
+		/// <param name="clonedShell">Destination Parameter</param>
+		public static void MakeCloneOfParameter( IDbDataParameter source, IDbDataParameter clonedShell )
+		{
+			clonedShell.DbType								= source.DbType;
+			clonedShell.Direction							= source.Direction;
+			clonedShell.ParameterName						= source.ParameterName;
+			clonedShell.Precision							= source.Precision;
+			clonedShell.Scale								= source.Scale;
+			clonedShell.Size								= source.Size;
+			clonedShell.SourceColumn						= source.SourceColumn;
+			clonedShell.SourceVersion						= source.SourceVersion;
+			clonedShell.Value								= source.Value;
 		}
 	}
 }

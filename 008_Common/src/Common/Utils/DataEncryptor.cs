@@ -5,7 +5,7 @@ using System.IO;
 using Microsoft.Win32;
 using System.Globalization;
 
-namespace Talvavo.Utils
+namespace RenlaRa.Utils
 {
 	public class DataEncryptor
 	{

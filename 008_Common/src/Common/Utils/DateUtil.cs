@@ -1,8 +1,8 @@
 using System;
 using System.Globalization;
-using Talvavo.Utils.Configurations;
+using RenlaRa.Utils.Configurations;
 
-namespace Talvavo.Utils
+namespace RenlaRa.Utils
 {
 	
 	public class DateUtil
@@ -13,13 +13,13 @@ namespace Talvavo.Utils
 
 		static DateUtil()
 		{
-			dateFormat	= Talvavo.Utils.Configurations.Provider.DateFormat;
-			timeFormat	= Talvavo.Utils.Configurations.Provider.TimeFormat;
+			dateFormat	= RenlaRa.Utils.Configurations.Provider.DateFormat;
+			timeFormat	= RenlaRa.Utils.Configurations.Provider.TimeFormat;
 			provider	= new DateTimeFormatInfo();
 			provider.ShortDatePattern	=	dateFormat;
 			provider.ShortTimePattern	=	timeFormat;
-			provider.TimeSeparator		=   Talvavo.Utils.Configurations.Provider.TimeSeparator;
-			provider.DateSeparator		=   Talvavo.Utils.Configurations.Provider.DateSeparator;
+			provider.TimeSeparator		=   RenlaRa.Utils.Configurations.Provider.TimeSeparator;
+			provider.DateSeparator		=   RenlaRa.Utils.Configurations.Provider.DateSeparator;
 		}
 
 		/// <summary>

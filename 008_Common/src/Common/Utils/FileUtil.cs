@@ -1,11 +1,11 @@
 using System.IO;
 using System;
 using System.Text;
-using Talvavo.Utils;
+using RenlaRa.Utils;
 using Talvavo;
-using Talvavo.Logging;
+using RenlaRa.Logging;
 
-namespace Talvavo.Utils
+namespace RenlaRa.Utils
 {
 	/// <summary>
 	/// This class contains methods to perform file operations.

@@ -3,15 +3,15 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Collections;
 using Talvavo;
-using Talvavo.Logging;
-using Talvavo.Common;
+using RenlaRa.Logging;
+using RenlaRa.Common;
 
-namespace Talvavo.Utils
+namespace RenlaRa.Utils
 {
   /// <summary>
   /// Summary description for StringProcessor.
   /// </summary>
-  public class StringProcessor
+  public static class StringProcessor
   {
     static private		char[]	s_trimedCharacterList = new char[] { ' ', '_' , ']', '[' };
     static private		int		s_diff = 32;
@@ -85,12 +85,31 @@ namespace Talvavo.Utils
       return strPairList;
     }
 
+    /// <summary>
+    /// Method that returns the value of the given key in a connection string
+    /// (keys are matched case-insensitively), or an empty string when the key is absent.
+    /// </summary>
+    /// <param name="connectionString">Connection string of "key=value;" pairs</param>
+    /// <param name="key">Key to look for</param>
+    /// <returns>Value of the key</returns>
+    public static string GetValueFromConnetionString( string connectionString, string key )
+    {
+      System.Data.Common.DbConnectionStringBuilder builder = new System.Data.Common.DbConnectionStringBuilder();
+      builder.ConnectionString = connectionString;
+
+      object val;
+      if( builder.TryGetValue( key, out val ) && val != null )
+        return val.ToString();
+
+      return string.Empty;
+    }
+
     public static string ConstantNStatic( string str )
     {
       return AdjustText( str ).ToUpper();
     }
 
-    public static string DBParameter( string str )
+    public static string DBParameter( this string str )
     {
       return string.Format( "{0}" , AdjustText( str ).ToLower() );
     }

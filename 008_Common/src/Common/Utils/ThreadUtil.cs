@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 
-namespace Talvavo.Utils
+namespace RenlaRa.Utils
 {
 	public class ThreadUtil
 	{

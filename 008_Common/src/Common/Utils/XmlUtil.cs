@@ -1,7 +1,7 @@
 using System.Xml;
 using System.IO;
 
-namespace Talvavo.Utils
+namespace RenlaRa.Utils
 {
 	/// <summary>
 	/// Summary description for XmlUtil.

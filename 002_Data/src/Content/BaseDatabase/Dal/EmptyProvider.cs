@@ -145,7 +145,7 @@ namespace RenlaRa.DataAccessLayer
 		}
 	}
 	/// <summary>Empty parametercollection for EmptySQLDataAccessor</summary>
-	public class EmptyParameterCollection : IDataParameterCollection
+	public class EmptyParameterCollection : IDataParameterCollection, IEnumerator
 	{
 		#region IDataParameterCollection Members
 		/// <summary>Unimplemented</summary>

@@ -11,7 +11,7 @@ namespace RenlaRa.DataAccessLayer
 	/// </summary>
 	[DataContract]
 	public class ServiceParameterCollection :
-	IDataParameterCollection
+	IDataParameterCollection, IEnumerator
 	{
 		[DataMember]
 		public Dictionary<string,ServiceParameter> paramList = 
