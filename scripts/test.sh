@@ -5,4 +5,5 @@ root=$(cd "$(dirname "$0")/.." && pwd)
 cd "$root"
 scripts/install.sh
 scripts/db.sh
-dotnet test RenlaRa.sln
+dotnet build RenlaRa.sln
+dotnet test RenlaRa.sln --no-build
