@@ -29,4 +29,5 @@ CREATE USER IF NOT EXISTS '$DB_USER'@'%' IDENTIFIED BY '$DB_PASSWORD';
 GRANT ALL PRIVILEGES ON \`$DB_NAME\`.* TO '$DB_USER'@'%';
 FLUSH PRIVILEGES;
 SQL
+mariadb --socket="$socket" -u "$user" "$DB_NAME" < "$root/scripts/demo-schema.sql"
 echo "MariaDB runs on $DB_HOST:$DB_PORT, database $DB_NAME"

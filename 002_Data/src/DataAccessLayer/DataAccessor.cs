@@ -51,7 +51,7 @@ namespace RenlaRa.DataAccessLayer
         }
         public string Create_SelectQueryString(string strViewName)
         {
-            return String.Format("Select {0}.* from {0} tblMain", GetEnclosedDbObject(strViewName));
+            return String.Format("Select tblMain.* from {0} tblMain", GetEnclosedDbObject(strViewName));
         }
 
         protected abstract DataTable GetRelationInfo();

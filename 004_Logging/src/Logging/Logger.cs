@@ -249,7 +249,7 @@ namespace RenlaRa.Logging{
                 fileStream = fileInfoArray[0].Open(FileMode.Open, FileAccess.ReadWrite, FileShare.Read);
             }
             else{
-                fileInfo = new FileInfo(String.Format(@"{0}\{1}", dirInfo.FullName, strFileName));
+                fileInfo = new FileInfo(Path.Combine(dirInfo.FullName, strFileName));
                 fileStream = fileInfo.Open(FileMode.Create, FileAccess.ReadWrite, FileShare.Read);
 
                 writer = new StreamWriter(fileStream);

@@ -175,7 +175,7 @@ namespace RenlaRa.EntityDefinitionGenerator
 				}
 				else
 				{
-					FileInfo file				= new FileInfo(String.Format("{0}\\{1}",dir.FullName,strFileName));
+					FileInfo file				= new FileInfo(Path.Combine(dir.FullName,strFileName));
 					fileStream					= file.Open(FileMode.Create,FileAccess.ReadWrite);
 				}
 				return fileStream;

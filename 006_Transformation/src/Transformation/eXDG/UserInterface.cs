@@ -69,7 +69,7 @@ namespace RenlaRa.EntityDefinitionGenerator
 		{
 			string entityDefinitionPath = RenlaRa.EntityDefinition.Configurations.Provider.EntityDefinitionPath;
 			FileInfo entityDefFile = new FileInfo(entityDefinitionPath);
-			FileStream fileStream = new FileStream(entityDefFile.DirectoryName+"\\"+fileNamePrefix+entityDefFile.Name,FileMode.Create);
+			FileStream fileStream = new FileStream(Path.Combine(entityDefFile.DirectoryName,fileNamePrefix+entityDefFile.Name),FileMode.Create);
 			XmlTextWriter writer   = new XmlTextWriter(fileStream,System.Text.Encoding.UTF8);
 			writer.Formatting      = Formatting.Indented;
 			parentElement.WriteTo(writer);
