@@ -34,7 +34,7 @@ namespace RenlaRa.Tests
             return Entity.GetRootElement(doc);
         }
 
-        private static void Generate(DataSet dsTables, bool refresh)
+        internal static void Generate(DataSet dsTables, bool refresh)
         {
             // btnGenerateEntityDefinition_Click
             XmlDocument xmlDoc = UserInterface.GetEntityDefinitionDocument();

@@ -12,12 +12,14 @@ namespace RenlaRa.EntityDefinition
 	{
 		private string m_strFieldType;
 		private bool m_bIsKey;
+		private bool m_bIsComputed;
 
 		public DBEntityField(DataColumn column, string strFieldType, DBEntity entityOwner)
 			: base(column.ColumnName, column.ExtendedProperties[Constants.UD_TYPE] as string, entityOwner)
 		{
 			m_strFieldType = strFieldType;
 			m_bIsKey = Array.IndexOf(column.Table.PrimaryKey, column) >= 0;
+			m_bIsComputed = column.AutoIncrement;
 		}
 
 		public override XmlElement BuildXml(XmlDocument ownerDocument)
@@ -26,6 +28,10 @@ namespace RenlaRa.EntityDefinition
 
 			XmlAttribute attribute = ownerDocument.CreateAttribute("key");
 			attribute.InnerText = m_bIsKey.ToString().ToLower();
+			itemElement.Attributes.Append(attribute);
+
+			attribute = ownerDocument.CreateAttribute("computed");
+			attribute.InnerText = m_bIsComputed.ToString().ToLower();
 			itemElement.Attributes.Append(attribute);
 
 			attribute = ownerDocument.CreateAttribute("type");

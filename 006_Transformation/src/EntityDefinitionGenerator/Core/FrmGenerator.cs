@@ -20,6 +20,8 @@ namespace RenlaRa.EntityDefinitionGenerator
 	public class FrmGenerator : Form
 	{
 		private Button btnGenerateEntityDefinition;
+		private Button btnGenerateClasses;
+		private Button btnCreateXtraCode;
 		private ColumnHeader chEntityName;
 		private ColumnHeader chConnectionName;
 		private ColumnHeader chEntityType;
@@ -72,6 +74,8 @@ namespace RenlaRa.EntityDefinitionGenerator
 			this.chkRelatedEntities = new System.Windows.Forms.CheckBox();
 			this.btnSelectAll = new System.Windows.Forms.Button();
 			this.btnGenerateEntityDefinition = new System.Windows.Forms.Button();
+			this.btnGenerateClasses = new System.Windows.Forms.Button();
+			this.btnCreateXtraCode = new System.Windows.Forms.Button();
 			this.btnDeselectAll = new System.Windows.Forms.Button();
 			this.SuspendLayout();
 			// 
@@ -106,7 +110,7 @@ namespace RenlaRa.EntityDefinitionGenerator
 			this.lvTables.GridLines = true;
 			this.lvTables.Location = new System.Drawing.Point(3, 49);
 			this.lvTables.Name = "lvTables";
-			this.lvTables.Size = new System.Drawing.Size(553, 254);
+			this.lvTables.Size = new System.Drawing.Size(735, 254);
 			this.lvTables.Sorting = System.Windows.Forms.SortOrder.Ascending;
 			this.lvTables.TabIndex = 3;
 			this.lvTables.UseCompatibleStateImageBehavior = false;
@@ -121,7 +125,7 @@ namespace RenlaRa.EntityDefinitionGenerator
 			this.chkRefresh.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
 			this.chkRefresh.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
 			this.chkRefresh.ForeColor = System.Drawing.Color.DarkOrange;
-			this.chkRefresh.Location = new System.Drawing.Point(373, 4);
+			this.chkRefresh.Location = new System.Drawing.Point(555, 4);
 			this.chkRefresh.Name = "chkRefresh";
 			this.chkRefresh.Size = new System.Drawing.Size(184, 17);
 			this.chkRefresh.TabIndex = 6;
@@ -137,7 +141,7 @@ namespace RenlaRa.EntityDefinitionGenerator
 			this.chkRelatedEntities.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
 			this.chkRelatedEntities.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
 			this.chkRelatedEntities.ForeColor = System.Drawing.Color.DarkOrange;
-			this.chkRelatedEntities.Location = new System.Drawing.Point(373, 19);
+			this.chkRelatedEntities.Location = new System.Drawing.Point(555, 19);
 			this.chkRelatedEntities.Name = "chkRelatedEntities";
 			this.chkRelatedEntities.Size = new System.Drawing.Size(175, 24);
 			this.chkRelatedEntities.TabIndex = 6;
@@ -156,7 +160,7 @@ namespace RenlaRa.EntityDefinitionGenerator
 			this.btnSelectAll.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
 			this.btnSelectAll.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
 			this.btnSelectAll.ForeColor = System.Drawing.Color.White;
-			this.btnSelectAll.Location = new System.Drawing.Point(176, 0);
+			this.btnSelectAll.Location = new System.Drawing.Point(358, 0);
 			this.btnSelectAll.Name = "btnSelectAll";
 			this.btnSelectAll.Size = new System.Drawing.Size(91, 30);
 			this.btnSelectAll.TabIndex = 2;
@@ -183,6 +187,44 @@ namespace RenlaRa.EntityDefinitionGenerator
 			this.btnGenerateEntityDefinition.UseVisualStyleBackColor = false;
 			this.btnGenerateEntityDefinition.Click += new System.EventHandler(this.btnGenerateEntityDefinition_Click);
 			// 
+			// btnGenerateClasses
+			// 
+			this.btnGenerateClasses.BackColor = System.Drawing.Color.Transparent;
+			this.btnGenerateClasses.BackgroundImage = global::EntityDefinitionGenerator.Properties.Resources.ApplicationButton1;
+			this.btnGenerateClasses.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Center;
+			this.btnGenerateClasses.FlatAppearance.BorderSize = 0;
+			this.btnGenerateClasses.FlatAppearance.MouseDownBackColor = Color.Transparent;
+			this.btnGenerateClasses.FlatAppearance.MouseOverBackColor = Color.Transparent;
+			this.btnGenerateClasses.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+			this.btnGenerateClasses.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+			this.btnGenerateClasses.ForeColor = System.Drawing.Color.White;
+			this.btnGenerateClasses.Location = new System.Drawing.Point(94, -4);
+			this.btnGenerateClasses.Name = "btnGenerateClasses";
+			this.btnGenerateClasses.Size = new System.Drawing.Size(91, 38);
+			this.btnGenerateClasses.TabIndex = 2;
+			this.btnGenerateClasses.Text = "Classes";
+			this.btnGenerateClasses.UseVisualStyleBackColor = false;
+			this.btnGenerateClasses.Click += new System.EventHandler(this.btnGenerateClasses_Click);
+			// 
+			// btnCreateXtraCode
+			// 
+			this.btnCreateXtraCode.BackColor = System.Drawing.Color.Transparent;
+			this.btnCreateXtraCode.BackgroundImage = global::EntityDefinitionGenerator.Properties.Resources.ApplicationButton1;
+			this.btnCreateXtraCode.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Center;
+			this.btnCreateXtraCode.FlatAppearance.BorderSize = 0;
+			this.btnCreateXtraCode.FlatAppearance.MouseDownBackColor = Color.Transparent;
+			this.btnCreateXtraCode.FlatAppearance.MouseOverBackColor = Color.Transparent;
+			this.btnCreateXtraCode.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+			this.btnCreateXtraCode.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+			this.btnCreateXtraCode.ForeColor = System.Drawing.Color.White;
+			this.btnCreateXtraCode.Location = new System.Drawing.Point(185, -4);
+			this.btnCreateXtraCode.Name = "btnCreateXtraCode";
+			this.btnCreateXtraCode.Size = new System.Drawing.Size(91, 38);
+			this.btnCreateXtraCode.TabIndex = 2;
+			this.btnCreateXtraCode.Text = "Xtra Code";
+			this.btnCreateXtraCode.UseVisualStyleBackColor = false;
+			this.btnCreateXtraCode.Click += new System.EventHandler(this.btnCreateXtraCode_Click);
+			// 
 			// btnDeselectAll
 			// 
 			this.btnDeselectAll.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
@@ -195,7 +237,7 @@ namespace RenlaRa.EntityDefinitionGenerator
 			this.btnDeselectAll.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
 			this.btnDeselectAll.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
 			this.btnDeselectAll.ForeColor = System.Drawing.Color.White;
-			this.btnDeselectAll.Location = new System.Drawing.Point(263, 0);
+			this.btnDeselectAll.Location = new System.Drawing.Point(445, 0);
 			this.btnDeselectAll.Name = "btnDeselectAll";
 			this.btnDeselectAll.Size = new System.Drawing.Size(91, 30);
 			this.btnDeselectAll.TabIndex = 2;
@@ -207,11 +249,13 @@ namespace RenlaRa.EntityDefinitionGenerator
 			// 
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.BackColor = System.Drawing.Color.White;
-			this.ClientSize = new System.Drawing.Size(560, 309);
+			this.ClientSize = new System.Drawing.Size(742, 309);
 			this.Controls.Add(this.chkRefresh);
 			this.Controls.Add(this.btnDeselectAll);
 			this.Controls.Add(this.btnSelectAll);
 			this.Controls.Add(this.btnGenerateEntityDefinition);
+			this.Controls.Add(this.btnGenerateClasses);
+			this.Controls.Add(this.btnCreateXtraCode);
 			this.Controls.Add(this.lvTables);
 			this.Controls.Add(this.chkRelatedEntities);
 			this.Cursor = Cursors.Hand;
