@@ -10,7 +10,7 @@ CREATE TABLE customer (
     CustomerId  INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     Name        VARCHAR(100) NOT NULL,
     Email       VARCHAR(100) NULL,
-    LastUpdated DATETIME NULL,
+    LastUpdated DATETIME(6) NULL,
     WhenDeleted DATETIME NULL
 ) ENGINE=InnoDB;
 
@@ -21,7 +21,7 @@ CREATE TABLE orders (
     OrderDate   DATETIME NOT NULL,
     Total       DECIMAL(10,2) NOT NULL DEFAULT 0,
     Note        VARCHAR(200) NULL,
-    LastUpdated DATETIME NULL,
+    LastUpdated DATETIME(6) NULL,
     CONSTRAINT fk_orders_customer FOREIGN KEY (CustomerId) REFERENCES customer (CustomerId)
 ) ENGINE=InnoDB;
 

@@ -127,7 +127,7 @@ select rc.CONSTRAINT_SCHEMA as 'DatabaseName', rc.CONSTRAINT_NAME as 'FK_NAME'
         void Adapter_RowUpdating(object sender, MySqlRowUpdatingEventArgs e)
         {
             base.Adapter_RowUpdating(sender, e);
-            e.Command.CommandText = e.Command.CommandText.Replace(";", "/*;") + "*/";
+            if (e.Command.CommandText.Contains(";")) e.Command.CommandText = e.Command.CommandText.Replace(";", "/*;") + "*/";
         }
 
         void Adapter_RowUpdated(object sender, MySqlRowUpdatedEventArgs e)

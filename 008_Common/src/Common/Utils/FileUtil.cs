@@ -104,7 +104,7 @@ namespace RenlaRa.Utils
 		/// <returns>New File created.</returns>
 		public static FileInfo CreateFile( string fileName, DirectoryInfo dirInfo )
 		{
-			FileInfo fileInfo = new FileInfo( dirInfo.FullName + "\\" + fileName );
+			FileInfo fileInfo = new FileInfo( Path.Combine( dirInfo.FullName, fileName ) );
 
 			fileInfo.Create().Close();
 
@@ -127,7 +127,7 @@ namespace RenlaRa.Utils
 
 		public static FileInfo GetFileInfo( string fileName, DirectoryInfo dirInfo )
 		{
-			FileInfo fileInfo = new FileInfo( dirInfo.FullName + "\\" + fileName );
+			FileInfo fileInfo = new FileInfo( Path.Combine( dirInfo.FullName, fileName ) );
 
 			return fileInfo;
 		}
@@ -146,10 +146,10 @@ namespace RenlaRa.Utils
 					targetDirectory.Create();
 
 				foreach( FileInfo file in sourceDirectory.GetFiles() )
-					file.CopyTo( targetDirectory.FullName + "\\" + file.Name, true );
+					file.CopyTo( Path.Combine( targetDirectory.FullName, file.Name ), true );
 
 				foreach( DirectoryInfo childDirectory in sourceDirectory.GetDirectories() )
-					CopyFiles( childDirectory, new DirectoryInfo( targetDirectory.FullName + "\\" + childDirectory.Name ) );
+					CopyFiles( childDirectory, new DirectoryInfo( Path.Combine( targetDirectory.FullName, childDirectory.Name ) ) );
 			}
 		}
 		/// <summary>
@@ -163,7 +163,7 @@ namespace RenlaRa.Utils
 		{
 			if( subfolder == null || subfolder.Trim() == string.Empty )
 				return fileInfo;
-			FileInfo newFileInfo = new FileInfo( fileInfo.Directory + "\\" + subfolder + "\\" + fileInfo.Name );
+			FileInfo newFileInfo = new FileInfo( Path.Combine( fileInfo.DirectoryName, subfolder, fileInfo.Name ) );
 			return newFileInfo;
 		}
 	}
