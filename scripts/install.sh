@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Installs from Debian what the build, the tests and the runs need. Safe to run twice.
 set -e
-packages="mono-complete mariadb-server xvfb"
+packages="mono-complete mariadb-server xvfb mono-fastcgi-server4 nginx"
 missing=""
 for p in $packages; do
     dpkg -s "$p" >/dev/null 2>&1 || missing="$missing $p"

@@ -168,17 +168,15 @@ namespace RenlaRa.PresentationLayer
 		{
 			get 
 			{
-				if (rootNode == null)
+				// made again on each use: Mono's SiteMapNode keeps the child nodes it read first, which depend on the user
+				XmlNode parentNode = doc.DocumentElement.FirstChild;
+
+				while (!(parentNode is XmlElement) && parentNode != null)
 				{
-					XmlNode parentNode = doc.DocumentElement.FirstChild;
-
-					while (!(parentNode is XmlElement) && parentNode != null)
-					{
-						parentNode = parentNode.NextSibling;
-					}
-
-					rootNode = CreateSiteMapNode(parentNode);
+					parentNode = parentNode.NextSibling;
 				}
+
+				rootNode = CreateSiteMapNode(parentNode);
 				
 				return rootNode;
 			}
