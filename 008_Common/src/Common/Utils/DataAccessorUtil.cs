@@ -20,15 +20,7 @@ namespace RenlaRa.Utils
 			foreach( IDbDataParameter orginalParam in source.Parameters )
 			{
 				IDbDataParameter clonedParam					= clonedShell.CreateParameter();
-				clonedParam.DbType								= orginalParam.DbType;
-				clonedParam.Direction							= orginalParam.Direction;
-				clonedParam.ParameterName						= orginalParam.ParameterName;
-				clonedParam.Precision							= orginalParam.Precision;
-				clonedParam.Scale								= orginalParam.Scale;
-				clonedParam.Size								= orginalParam.Size;
-				clonedParam.SourceColumn						= orginalParam.SourceColumn;
-				clonedParam.SourceVersion						= orginalParam.SourceVersion;
-				clonedParam.Value								= orginalParam.Value;
+				MakeCloneOfParameter( orginalParam, clonedParam );
 				clonedShell.Parameters.Add( clonedParam );
 			}
 		}
