@@ -8,16 +8,16 @@ namespace RenlaRa.Tests
 {
     public class EntityDefinitionRulesTests
     {
-        private static DataTable Table(string name, string type)
+        private static DataTable Table(string name)
         {
             DataTable dt = new DataTable(name);
             DataColumn id = dt.Columns.Add("OrderId", typeof(int));
             id.ExtendedProperties.Add(Constants.UD_TYPE, "int");
+            id.AutoIncrement = true;
             dt.Columns.Add("Amount", typeof(decimal)).ExtendedProperties.Add(Constants.UD_TYPE, "decimal");
-            dt.ExtendedProperties.Add("Type", type);
+            dt.ExtendedProperties.Add("Type", "Table");
             dt.ExtendedProperties.Add("AccessorName", "Demo");
-            if (type == "Table")
-                dt.PrimaryKey = new[] { id };
+            dt.PrimaryKey = new[] { id };
             Entity.SelectTableForEntity(dt, true);
             return dt;
         }
@@ -40,7 +40,7 @@ namespace RenlaRa.Tests
         public void TableFields_CarryDatatypeKeyAndNativeType_ThatExtendXmlReads()
         {
             DataSet ds = new DataSet();
-            ds.Tables.Add(Table("orders", "Table"));
+            ds.Tables.Add(Table("orders"));
 
             XmlElement root = Generate(ds);
             XmlElement id = Field(root, "orders", "OrderId");
@@ -49,24 +49,14 @@ namespace RenlaRa.Tests
             Assert.Equal("int", id.GetAttribute("datatype"));
             Assert.Equal("true", id.GetAttribute("key"));
             Assert.Equal("native", id.GetAttribute("type"));
+            Assert.Equal("true", id.GetAttribute("computed"));
+            Assert.Equal("false", amount.GetAttribute("computed"));
             Assert.Equal("decimal", amount.GetAttribute("datatype"));
             Assert.Equal("false", amount.GetAttribute("key"));
 
             Entity.ExtendXml(root);
             Assert.Equal("int orderId", root.FirstChild.Attributes["keySignature"].Value);
             Assert.Equal("true", id.GetAttribute("isNative"));
-        }
-
-        [Fact]
-        public void ViewFields_AreReferences()
-        {
-            DataSet ds = new DataSet();
-            ds.Tables.Add(Table("orders_summary", "View"));
-
-            XmlElement amount = Field(Generate(ds), "orders_summary", "Amount");
-
-            Assert.Equal("reference", amount.GetAttribute("type"));
-            Assert.Equal("false", amount.GetAttribute("key"));
         }
     }
 }

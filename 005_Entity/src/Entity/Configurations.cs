@@ -9,10 +9,7 @@ namespace RenlaRa.EntityDefinition.Configurations
 		public const string ENTITY_DEFINITION_PATH = "EntityDefinitionPath";
 
 	}
-}
 
-namespace RenlaRa.EntityDefinition.Configurations
-{
 	public class Provider
 	{
 		public static string XMLN
