@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using RenlaRa.BusinessLayer;
 using RenlaRa.DataAccessLayer;
 using RenlaRa.Demo.Entities;
@@ -75,7 +76,7 @@ namespace RenlaRa.Tests
             adapter.Fill(second);
 
             Assert.Equal(new object[] { 20m, 5m }, new[] { first.Rows[0]["Price"], first.Rows[1]["Price"] });
-            Assert.Equal(2.5m, Assert.Single(second.Rows.Cast())["Price"]);
+            Assert.Equal(2.5m, Assert.Single(second.Rows.Cast<DataRow>())["Price"]);
         }
 
         [Fact]
@@ -130,15 +131,6 @@ namespace RenlaRa.Tests
 
             Assert.Equal(logged + 5, BackEndJobsTests.Unregistered());
             Assert.NotEqual(0L, Convert.ToInt64(Scalar("select count(*) from orders")));
-        }
-    }
-
-    internal static class DataRows
-    {
-        public static System.Collections.Generic.IEnumerable<DataRow> Cast(this DataRowCollection rows)
-        {
-            foreach (DataRow row in rows)
-                yield return row;
         }
     }
 }

@@ -3,6 +3,7 @@ using System.CodeDom.Compiler;
 using System.Collections;
 using System.Data;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Microsoft.CSharp;
 using RenlaRa.BusinessLayer;
@@ -55,7 +56,7 @@ namespace RenlaRa.Tests
             UserInterface.CreateClasses();
 
             string[] files = Directory.GetFiles(ClassesDir, "*.cs");
-            Assert.Equal(new[] { "Customer.cs", "OrderLine.cs", "Orders.cs", "Tokens.cs" }, Array.ConvertAll(files, Path.GetFileName).OrderBy());
+            Assert.Equal(new[] { "Customer.cs", "OrderLine.cs", "Orders.cs", "Tokens.cs" }, files.Select(Path.GetFileName).OrderBy(name => name, StringComparer.Ordinal));
             Assembly assembly = Compile(files);
 
             BusinessObjectCollection orders = (BusinessObjectCollection)assembly.GetType("RenlaRa.Demo.Entities.OrdersCollection").GetProperty("NewCollection").GetValue(null, null);
@@ -110,15 +111,6 @@ namespace RenlaRa.Tests
             Assert.Contains("        #region Custom Code\n        public int ObjectExtra;\n        #endregion Custom Code", again);
             Assert.True(again.IndexOf("ObjectExtra") < again.IndexOf("class TokensCollection"));
             Assert.True(again.IndexOf("CollectionExtra") > again.IndexOf("class TokensCollection"));
-        }
-    }
-
-    internal static class StringArrays
-    {
-        public static string[] OrderBy(this string[] values)
-        {
-            Array.Sort(values, StringComparer.Ordinal);
-            return values;
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Linq;
 using RenlaRa.DataAccessLayer;
 using RenlaRa.DataAccessLayer.Services;
 using Xunit;
@@ -41,7 +42,7 @@ namespace RenlaRa.Tests
                 Parameter("name", "text", name), Parameter("email", "text", DBNull.Value)), "Demo", false));
 
             DataSet found = service.ExecuteFillQuery(Command("select * from customer where Name = ?name", Parameter("name", "text", name)), "Demo", false);
-            Assert.Equal(DBNull.Value, Assert.Single(found.Tables[0].Rows.Cast())["Email"]);
+            Assert.Equal(DBNull.Value, Assert.Single(found.Tables[0].Rows.Cast<DataRow>())["Email"]);
 
             ServiceDataReader reader = service.ExecuteReader(Command("select CustomerId, Name from customer where Name = ?name", Parameter("name", "text", name)), "Demo", false);
             Assert.True(reader.Read());
