@@ -39,7 +39,13 @@ namespace RenlaRa.Tests
         /// <summary>How many entries of this domain's log say "Unregistered".</summary>
         internal static int Unregistered()
         {
-            string log = AppDomain.CurrentDomain.BaseDirectory + "/Logs/" + DateTime.Today.ToString("yyyy-MM-dd") + ".xml";
+            return Unregistered(AppDomain.CurrentDomain.BaseDirectory + "/Logs");
+        }
+
+        /// <summary>How many entries of today's log in the given folder say "Unregistered".</summary>
+        internal static int Unregistered(string folder)
+        {
+            string log = Path.Combine(folder, DateTime.Today.ToString("yyyy-MM-dd") + ".xml");
             if (!File.Exists(log))
                 return 0;
             using (StreamReader reader = new StreamReader(new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))

@@ -99,11 +99,7 @@ namespace RenlaRa.Tests
         /// <summary>How many entries of the web example's log say "Unregistered".</summary>
         private static int Unregistered()
         {
-            string log = Path.Combine(Root, "examples", "Web", "App_Data", "Logs", DateTime.Today.ToString("yyyy-MM-dd") + ".xml");
-            if (!File.Exists(log))
-                return 0;
-            using (StreamReader reader = new StreamReader(new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-                return Regex.Matches(reader.ReadToEnd(), "message=\"Unregistered\"").Count;
+            return BackEndJobsTests.Unregistered(Path.Combine(Root, "examples", "Web", "App_Data", "Logs"));
         }
 
         [Fact]
