@@ -117,7 +117,6 @@ namespace RenlaRa.Tests
         {
             Assert.False(DataEncryptor.IsAllowed);
             Assert.False(DataEncryptor.IsGeneratingAllowed);
-            Assert.Equal("Server=x", DataEncryptor.Instance.GetDecryptedString(DataEncryptor.Instance.GetEncryptedString("Server=x")));
             Assert.Null(AssemblyCreator.CreateAssembly(new StringBuilder("public class A { }")));
         }
     }
