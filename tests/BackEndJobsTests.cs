@@ -58,6 +58,7 @@ namespace RenlaRa.Tests
             string name = Unique("Direct");
             Assert.Equal(1, DataAccessor.ExecuteNonQuery(string.Format("insert into customer (Name) values ('{0}')", name)));
             Assert.Equal(1, DataAccessor.ExecuteFillQuery(string.Format("select * from customer where Name = '{0}'", name)).Rows.Count);
+            Assert.ThrowsAny<Exception>(() => DataAccessor.ExecuteNonQuery("insert into no_such_table values (1)"));
 
             DataTable lines = new DataTable("order_line");
             DataAccessor.FillDataTable("order_line", lines, DataAccessorCollection.DefaultAccessorName, false);
@@ -137,6 +138,9 @@ namespace RenlaRa.Tests
             row["Total"] = 6.5m;
             orders.UpdateDataTable(dt);
             Assert.Equal(6.5m, Scalar("select Total from orders where OrderId = " + id));
+            DataRow ignoring = dt.Rows.Add(NextOrderId(), 1, DateTime.Today, 1m, "ignoring concurrency");
+            orders.UpdateDataTable(true, dt);
+            Assert.Equal(1L, Convert.ToInt64(Scalar("select count(*) from orders where OrderId = " + ignoring["OrderId"])));
 
             int logged = Unregistered();
             orders["CustomerId"] = 1;
@@ -211,6 +215,10 @@ namespace RenlaRa.Tests
                 dt.Rows.Add(NextOrderId(), 2, DateTime.Today, 2m);
                 orders.UpdateDataTable(dt);
                 Assert.Equal(count + 2, orders.GetCachedTable().Rows.Count);
+
+                DataTable parts = cache.Tables.Add("part");
+                cache.Relations.Add(parts.Columns.Add("Id", typeof(int)), parts.Columns.Add("ParentId", typeof(int)));
+                Assert.Same(parts, cache["part"]);
             }
             finally
             {

@@ -91,6 +91,31 @@ namespace RenlaRa.Tests
         }
 
         [Fact]
+        public void GenerationFailures_AreReported_NotTakenForDone()
+        {
+            File.WriteAllText(RenlaRa.EntityDefinition.Configurations.Provider.EntityDefinitionPath, "<entities>");
+            Assert.IsType<System.Xml.XmlException>(Assert.ThrowsAny<Exception>(() => UserInterface.CreateClasses()).InnerException);
+
+            GenerateDefinition();
+            UserInterface.CreateClasses();
+            string file = Path.Combine(ClassesDir, "Tokens.cs");
+            File.AppendAllText(file, "#region Custom Code\n// a third region\n#endregion Custom Code\n");
+            string stylesheet = Path.GetFullPath(RenlaRa.EntityDefinitionGenerator.Configurations.Provider.XtraCodeStyleSheetPath);
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => UserInterface.CreateClasses());
+                File.Move(stylesheet, stylesheet + ".away");
+                Assert.ThrowsAny<Exception>(() => UserInterface.CreateXtraCodeClass());
+            }
+            finally
+            {
+                File.Delete(file);
+                if (File.Exists(stylesheet + ".away"))
+                    File.Move(stylesheet + ".away", stylesheet);
+            }
+        }
+
+        [Fact]
         public void GeneratingAgain_KeepsTheCustomCodeOfBothRegions()
         {
             GenerateDefinition();

@@ -61,7 +61,7 @@ namespace RenlaRa.Tests
         private static AWSiteMapProvider SiteMap(bool filtrationIgnored)
         {
             File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + "/Rules.sitemap",
-                "<siteMap resourceClass='GeneralResource'><siteMapNode name='Home'>"
+                "<siteMap resourceClass='GeneralResource'><siteMapNode name='Home'><!-- the menu -->"
                 + "<siteMapNode name='orders' url='~/OrdersList.aspx' /><siteMapNode name='customer' url='~/CustomerEdit.aspx' />"
                 + "<siteMapNode name='help' url='~/Help.aspx' ignoreAuthorization='true' /><siteMapNode name='Login' url='~/Login.aspx' ignoreAuthorization='true' ignoreAuthentication='true' />"
                 + "<siteMapNode name='hidden' url='~/Hidden.aspx' isMenuItem='false' /></siteMapNode></siteMap>");

@@ -40,6 +40,8 @@ namespace RenlaRa.Tests
             UCPair[] parts = StringProcessor.SplitStringIntoDefinedParts("<h1><!--##Title##--></h1>");
             Assert.Equal(new object[] { "Content", "<h1>", "Process", "Title", "Content", "</h1>" },
                 new[] { parts[0].First, parts[0].Second, parts[1].First, parts[1].Second, parts[2].First, parts[2].Second });
+            parts = StringProcessor.SplitStringIntoDefinedParts("<h1>Orders</h1>");
+            Assert.Equal(new object[] { "Content", "<h1>Orders</h1>" }, new[] { parts[0].First, parts[0].Second });
         }
 
         [Fact]

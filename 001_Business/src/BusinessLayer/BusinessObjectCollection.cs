@@ -87,6 +87,7 @@ namespace RenlaRa.BusinessLayer
 
 		private DACommand GetDeleteCommand()
 		{
+			ObjectPool objectPool;
 			lock ( m_daDeleteCommandPools ) {
 				if (! m_daDeleteCommandPools.ContainsKey(m_objectTypeKey)) {
 					m_daDeleteCommandPools.Add(m_objectTypeKey, new ObjectPool(m_objectTypeKey + " (Multi Delete Command)",
@@ -96,9 +97,10 @@ namespace RenlaRa.BusinessLayer
 					)
 					);
 				}
+				objectPool = m_daDeleteCommandPools[m_objectTypeKey];
 			}
 			
-			return (DACommand) m_daDeleteCommandPools[m_objectTypeKey].GetObject();
+			return (DACommand) objectPool.GetObject();
 		}
 
 		/**
@@ -107,6 +109,7 @@ namespace RenlaRa.BusinessLayer
 		 */
 		private DACommand GetSelectCommand()
 		{
+			ObjectPool objectPool;
 			lock ( m_daSelectCommandPools ) {
 				if ( !m_daSelectCommandPools.ContainsKey(m_objectTypeKey) ) {
 					m_daSelectCommandPools.Add(m_objectTypeKey, new ObjectPool(m_objectTypeKey + " (Select Command)",
@@ -116,12 +119,14 @@ namespace RenlaRa.BusinessLayer
 					)
 					);
 				}
+				objectPool = m_daSelectCommandPools[m_objectTypeKey];
 			}
 
-			return (DACommand) m_daSelectCommandPools[m_objectTypeKey].GetObject();
+			return (DACommand) objectPool.GetObject();
 		}
         
 		private DAAdapter GetAdapter() {
+			ObjectPool objectPool;
 			lock ( m_adapterPools ) {
 				if ( !m_adapterPools.ContainsKey(m_objectTypeKey) ) {
 					m_adapterPools.Add(m_objectTypeKey, new ObjectPool(m_objectTypeKey + " (Adapter)",
@@ -137,9 +142,10 @@ namespace RenlaRa.BusinessLayer
 
 						} ));
 				}
+				objectPool = m_adapterPools[m_objectTypeKey];
 			}
 
-			return (DAAdapter) m_adapterPools[m_objectTypeKey].GetObject();
+			return (DAAdapter) objectPool.GetObject();
 		}
 
 		#endregion
@@ -185,6 +191,7 @@ namespace RenlaRa.BusinessLayer
 
 		private void PopulateReader() {
 			try {
+				Close();
 				m_isDataFound = false;
 
 				DACommand daCommand = GetSelectCommand();
@@ -538,8 +545,7 @@ namespace RenlaRa.BusinessLayer
 						if ( gettingFromCache ) {
 							adapter.FillFromCache(dt);
 						}
-
-						if ( isTransactionBased ) {
+						else if ( isTransactionBased ) {
 							adapter.FillForTransaction(dt);
 						} else {
 							adapter.Fill(dt);

@@ -142,8 +142,9 @@ namespace RenlaRa.BusinessLayer
                                 });
                     m_daInsertCommandPools.Add(m_objectTypeKey, objectPool);
                 }
+                objectPool = m_daInsertCommandPools[m_objectTypeKey];
             }
-            return (DACommand)m_daInsertCommandPools[m_objectTypeKey].GetObject();
+            return (DACommand)objectPool.GetObject();
         }
 
         /// <summary>
@@ -164,8 +165,9 @@ namespace RenlaRa.BusinessLayer
                                 });
                     m_daUpdateCommandPools.Add(m_objectTypeKey, objectPool);
                 }
+                objectPool = m_daUpdateCommandPools[m_objectTypeKey];
             }
-            return (DACommand)m_daUpdateCommandPools[m_objectTypeKey].GetObject();
+            return (DACommand)objectPool.GetObject();
         }
 
         /// <summary>
@@ -186,8 +188,9 @@ namespace RenlaRa.BusinessLayer
                                 });
                     m_daDeleteCommandPools.Add(m_objectTypeKey, objectPool);
                 }
+                objectPool = m_daDeleteCommandPools[m_objectTypeKey];
             }
-            return (DACommand)m_daDeleteCommandPools[m_objectTypeKey].GetObject();
+            return (DACommand)objectPool.GetObject();
         }
 
         /// <summary>

@@ -202,7 +202,7 @@ and fkconsColunms.ORDINAL_POSITION = pkconsColunms.ORDINAL_POSITION");
                     (
                         {1}
                     ) query1
-                ) where row_num >= {2} and row_num <= {3}";
+                ) query2 where row_num >= {2} and row_num <= {3}";
             
                return string.Format(query, sortedBy.Replace(",", sortSuffix + ",") + sortSuffix, selectQuery, lastRow,  firstRow);
            

@@ -1061,6 +1061,7 @@ namespace RenlaRa.DataAccessLayer
                 catch
                 {
                     if (transactionBased) this.Rollback();
+                    else throw;
                     return 0;
                 }
                 finally
@@ -1159,7 +1160,8 @@ namespace RenlaRa.DataAccessLayer
                 if (e.Command.Parameters.Contains(timestampParamName))
                 {
                     if (e.Row.Table.ExtendedProperties.Contains(Constants.KEY_IGNORE_CONCURRENCY)==true && 
-                        (bool)e.Row.Table.ExtendedProperties[Constants.KEY_IGNORE_CONCURRENCY] == true)
+                        (bool)e.Row.Table.ExtendedProperties[Constants.KEY_IGNORE_CONCURRENCY] == true &&
+                        e.Command.Parameters.Contains(timestampParamName + "_Cond"))
                     {
                         ((IDataParameter)e.Command.Parameters[timestampParamName + "_Cond"]).Value = DBNull.Value;
                     }

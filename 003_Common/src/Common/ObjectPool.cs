@@ -13,8 +13,6 @@ namespace RenlaRa.Common
         int poolSize;
         int numberOfPooledObjectsCreated;
 
-        AutoResetEvent autoReset = new AutoResetEvent(false);
-
         CreateObjectDelegate<IPooledObject> FPCreateObject;
 
         string poolName = string.Empty;
@@ -65,7 +63,7 @@ namespace RenlaRa.Common
                         else
                         {
                             Console.WriteLine("[{0}] Waiting for PooledObject", poolName);
-                            autoReset.WaitOne(1000);
+                            Monitor.Wait(pool, 1000);
                             continue;
 
                         }
@@ -76,12 +74,14 @@ namespace RenlaRa.Common
             }
 
         }
-        [MethodImpl(MethodImplOptions.Synchronized)]
         public void ReleaseObject(IPooledObject pooledObject)
         {
-            pool.Push(pooledObject);
-            autoReset.Set();
-            Console.WriteLine("[{0}] PooledObject Pushed  (Opened Objects [{1}])", poolName, numberOfPooledObjectsCreated - pool.Count);
+            lock (pool)
+            {
+                pool.Push(pooledObject);
+                Monitor.Pulse(pool);
+                Console.WriteLine("[{0}] PooledObject Pushed  (Opened Objects [{1}])", poolName, numberOfPooledObjectsCreated - pool.Count);
+            }
         }
     }
 

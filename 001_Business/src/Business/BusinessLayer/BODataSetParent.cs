@@ -21,16 +21,18 @@ namespace RenlaRa.BusinessLayer
 						get
 						{
 							DataTable dt = Tables[tableName];
-							RefreshDataTable(dt);
+							RefreshDataTable(dt, new System.Collections.ArrayList());
 							return dt;
 						}
 					}
-		private	void	RefreshDataTable(DataTable dt)
+		private	void	RefreshDataTable(DataTable dt, System.Collections.ArrayList visited)
 						{
+							visited.Add(dt);
 							// update of parent tables must be executed first, because there is/can be FK relation between DTs
 							foreach(DataRelation dr in dt.ParentRelations)
 							{
-								RefreshDataTable(dr.ParentTable);
+								if (!visited.Contains(dr.ParentTable))
+									RefreshDataTable(dr.ParentTable, visited);
 							}
 							if (dt.ExtendedProperties.ContainsKey(Constants.NEED_TO_REFRESH))
 							{

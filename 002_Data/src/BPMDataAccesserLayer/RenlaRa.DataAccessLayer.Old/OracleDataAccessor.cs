@@ -29,7 +29,7 @@ namespace RenlaRa.DataAccessLayer
             get
             {
                 return string.Format(@"select TABLE_NAME as Table_Name, COLUMN_NAME as ColumnName, 1 as TypeCode, DATA_LENGTH as Length
-                        from all_tab_columns where owner = '{0}'", userId);
+                        from all_tab_columns where Upper(owner) = Upper('{0}')", userId);
             }
         }
 

@@ -174,11 +174,13 @@ namespace RenlaRa.DataAccessLayer
 
             string selectFromClause = selectQuery.Substring(selectQuery.IndexOf("Select", StringComparison.InvariantCultureIgnoreCase) + "Select".Length);
             long startRecordNo = (pageNumber) * pageSize;
+            // the last page holds only what is left of the total
+            long lastPageSize = (totalRecords.HasValue && totalRecords.Value < startRecordNo) ? Math.Max(0, totalRecords.Value - (startRecordNo - pageSize)) : pageSize;
 
             string sqlQuery = string.Format("Select Top {0} {1} order by {2} ", startRecordNo, selectFromClause,
                 (sortedBy.Replace(",", descOrder + ",") + descOrder));
 
-            string query2 = string.Format("Select Top {0} * from ({1}) as firstQuery order by {2} ", pageSize, sqlQuery,
+            string query2 = string.Format("Select Top {0} * from ({1}) as firstQuery order by {2} ", lastPageSize, sqlQuery,
                 (sortedBy.Replace(",", ascOrder + ",") + ascOrder));
 
             string query3 = string.Format("Select Top {0} * from ({1}) as secondQuery order by {2} ", pageSize, query2,

@@ -53,9 +53,9 @@ namespace RenlaRa.DataAccessLayer
                             IDbCommand cmdTransaction, FieldInfoCollection fields, 
                             CommandAction commandAction)
         {
+            m_fields = fields;
             if (cmd == null) return;
             m_cmd = cmd;
-            m_fields = fields;
             m_cmdTransaction = cmdTransaction;
             m_da = da;
             m_originalCommandText = m_cmd.CommandText;
@@ -177,6 +177,7 @@ namespace RenlaRa.DataAccessLayer
 
             foreach (string key in htCacheFilter.Keys)
             {
+                if (htCacheFilter[key] == null) continue;
                 string fieldName = key;
 
                 bool isFromCondition = false;
@@ -238,7 +239,8 @@ namespace RenlaRa.DataAccessLayer
 
             if (SortedBy.Trim() != string.Empty)
             {
-                sortCond = SortedBy + (isSortingTypeAscending ? " ASC " : " DESC ");
+                string ascString = isSortingTypeAscending ? " ASC " : " DESC ";
+                sortCond = SortedBy.Replace(",", ascString + ",") + ascString;
             }
             return new DADataReader(new DataRowReader(dataTable.Select(selectCond, sortCond), pageNumber, pageSize));
         }

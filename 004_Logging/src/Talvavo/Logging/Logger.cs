@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Xml;
 using Talvavo.Logging.Configurations;
 using System.Configuration;
+using System.Runtime.CompilerServices;
 
 namespace Talvavo.Logging
 {
@@ -341,6 +342,7 @@ namespace Talvavo.Logging
 			return (string[]) lineArray.ToArray(Type.GetType("System.String"));
 		}
 
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		private static StreamWriter GetWriter()
 		{
 			FileStream fs;

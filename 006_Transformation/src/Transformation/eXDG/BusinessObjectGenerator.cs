@@ -59,12 +59,13 @@ namespace RenlaRa.EntityDefinitionGenerator
 						if(ClassGenerate!=null)
 							ClassGenerate(String.Format("{0} \ngenerated..",strClassName));
 					}
-					catch(Exception)
+					catch(Exception ex)
 					{
 						if(fileStream != null)
 							fileStream.Close();
 						fileStream				= GetFileStream(strClassName,dirOutput,true);
 						CopyData(backupStream,fileStream);
+						throw Logger.Write(ex, String.Format("Class Name = {0}", strClassName));
 					}
 					finally
 					{
@@ -118,6 +119,7 @@ namespace RenlaRa.EntityDefinitionGenerator
 				catch(Exception ex)
 				{
 					Console.WriteLine(ex.Message);
+					throw;
 				}
 				finally
 				{

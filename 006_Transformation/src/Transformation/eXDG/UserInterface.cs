@@ -27,7 +27,10 @@ namespace RenlaRa.EntityDefinitionGenerator
 				{
 					entityDef.Load(entityDefinitionPath);
 				}
-				catch{}
+				catch(System.Exception ex)
+				{
+					throw Logger.Write(ex);
+				}
 			}
 			return entityDef;
 		}
@@ -47,7 +50,10 @@ namespace RenlaRa.EntityDefinitionGenerator
 				{
 					entityDef.Load(entityCustomizedPath);
 				}
-				catch{}
+				catch(System.Exception ex)
+				{
+					throw Logger.Write(ex);
+				}
 			}
 			return entityDef;
 		}

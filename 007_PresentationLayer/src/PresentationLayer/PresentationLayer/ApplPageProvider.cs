@@ -250,7 +250,7 @@ namespace RenlaRa.PresentationLayer
 
 			if (nodes.Count > 0)
 			{
-				foreach (XmlElement element in nodes[0].ChildNodes)
+				foreach (XmlElement element in nodes[0].SelectNodes("*"))
 				{
 					bool isMenuItem = (GetAttributeValue(element, "isMenuItem") == "false" ? false : true) || ignoreIsMenuItemFlag;
 

@@ -372,6 +372,8 @@ namespace RenlaRa.Utils
         if( after != string.Empty )
           list.Add( new UCPair( "Content", after ) );
       }
+      if( matches.Count == 0 && input != string.Empty )
+        list.Add( new UCPair( "Content", input ) );
       return list.ToArray( typeof( UCPair ) ) as UCPair[];
     }
   }
