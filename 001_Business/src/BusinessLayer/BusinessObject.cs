@@ -436,7 +436,7 @@ namespace RenlaRa.BusinessLayer
         /// <returns></returns>
         private bool doAppropriateWrokWhenEntityContains_WhenDeleted_Field(bool transactionBased)
         {
-            if ((!isEditMode && (!string.IsNullOrEmpty(Configurations.Provider.WhenDeletedColumnName))) && (((Hashtable)m_paper.FieldsDefinitions).Contains(Configurations.Provider.WhenDeletedColumnName)))
+            if ((!isEditMode && (!string.IsNullOrEmpty(Configurations.Provider.WhenDeletedColumnName))) && (m_paper.FieldsDefinitions.Contains(Configurations.Provider.WhenDeletedColumnName)))
             {
                 #region build filter
                 string condition = string.Empty;
@@ -580,7 +580,7 @@ namespace RenlaRa.BusinessLayer
         {
             try
             {
-                foreach (string uniqueName in ((Hashtable)paper.FieldsDefinitions).Keys)
+                foreach (string uniqueName in paper.FieldsDefinitions.Keys)
                 {
                     paper[uniqueName] = rdr[uniqueName];
                 }

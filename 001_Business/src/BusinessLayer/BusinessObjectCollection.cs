@@ -163,7 +163,7 @@ namespace RenlaRa.BusinessLayer
 			}
 
 			PopulateReader();
-			return this as IEnumerator;
+			return this;
 		}
 
 		public BusinessObjectCollection GetBusinessObjects(bool isTransactionBased)

@@ -29,7 +29,7 @@ namespace RenlaRa.BusinessLayer
 			// this is done to implement the following function
 			// IsFieldValueChanged
 			// because GetChanges, create and new DataRows in DataTables and during next call BusinessObject.DataRow we get problem - we have temp DataRow
-			foreach(string fieldName in ((Hashtable)sourcePaper.FieldsDefinitions).Keys)
+			foreach(string fieldName in sourcePaper.FieldsDefinitions.Keys)
 			{
 				htOriginalValues.Add(fieldName, sourcePaper[fieldName, true]);
 				if (sourcePaper.IsFieldValueChanged(fieldName))
@@ -48,7 +48,7 @@ namespace RenlaRa.BusinessLayer
 			get 
 			{
 				Hashtable ht = null;
-				if (((Hashtable)fields).Contains(fieldName))
+				if (fields.Contains(fieldName))
 				{
 					ht = !(originalValue || !htModifiedValues.Contains(fieldName)) ? htModifiedValues : htOriginalValues;
 				}
@@ -63,7 +63,7 @@ namespace RenlaRa.BusinessLayer
                 if (value == DBNull.Value)
                     value = null;
 				Hashtable ht = null;
-				if (((Hashtable)fields).Contains(fieldName))
+				if (fields.Contains(fieldName))
 				{
 					ht = originalValue ? htOriginalValues : htModifiedValues;
 				}
