@@ -36,20 +36,16 @@ namespace RenlaRa.BusinessLayer
 							}
 							if (dt.ExtendedProperties.ContainsKey(Constants.NEED_TO_REFRESH))
 							{
-								bool	needToReffrsh = (bool)dt.ExtendedProperties[Constants.NEED_TO_REFRESH];
-								if (needToReffrsh)
+								if ((bool)dt.ExtendedProperties[Constants.NEED_TO_REFRESH])
 								{
-									string	CONNECTION_ID = dt.ExtendedProperties[Constants.CONNECTION_ID].ToString();
-									string	VIEW_NAME = dt.ExtendedProperties[Constants.VIEW_NAME].ToString();
-									DataAccessor.FillDataTable(VIEW_NAME, dt, CONNECTION_ID, false);
+									DataAccessor.FillDataTable(dt.ExtendedProperties[Constants.VIEW_NAME].ToString(), dt, dt.ExtendedProperties[Constants.CONNECTION_ID].ToString(), false);
 									dt.ExtendedProperties[Constants.NEED_TO_REFRESH] = false;
 								}
 							}
 						}
 		public	void	Refresh(string tableName)
 						{
-							DataTable dt = Tables[tableName];
-							dt.ExtendedProperties[Constants.NEED_TO_REFRESH] = true;
+							Tables[tableName].ExtendedProperties[Constants.NEED_TO_REFRESH] = true;
 						}
 	}
 }

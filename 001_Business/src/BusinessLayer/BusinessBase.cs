@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Reflection;
 
 using RenlaRa.Common;
 using RenlaRa.DataAccessLayer;
@@ -38,8 +37,7 @@ namespace RenlaRa.BusinessLayer
 			if (type == null)
 				return null;
 
-            PropertyInfo  prty = type.GetProperty("Collection");
-            return prty.GetValue(null, null) as BusinessObjectCollection;
+            return type.GetProperty("Collection").GetValue(null, null) as BusinessObjectCollection;
 		}
         public static BusinessObjectCollection GetNewBOCollection (string entityName)
         {
@@ -48,8 +46,7 @@ namespace RenlaRa.BusinessLayer
 			if (type == null)
 				return null;
 
-            PropertyInfo  prty = type.GetProperty("NewCollection");
-            return prty.GetValue(null, null) as BusinessObjectCollection;
+            return type.GetProperty("NewCollection").GetValue(null, null) as BusinessObjectCollection;
 		}
 
         private static DataSet DatabaseImage
@@ -80,7 +77,7 @@ namespace RenlaRa.BusinessLayer
                         {
                             dcParentCols[j] = mdt.Columns[dr.GetReferencedField(dt.PrimaryKey[j].ColumnName)];
                         }
-                        DataRelation dtRel = s_dsDatabaseImage.Relations.Add(dr.Name, dt.PrimaryKey, dcParentCols);
+                        s_dsDatabaseImage.Relations.Add(dr.Name, dt.PrimaryKey, dcParentCols);
                     }
                     foreach(object key in col.ParentRelations.Keys)
                     {

@@ -533,7 +533,6 @@ namespace RenlaRa.BusinessLayer
             {
                 DACommand daCommand = GetDeleteCommand();
 
-                DADataReader rdr = null;
                 try
                 {
                     //Fill the DataBase Access Laiyer Delete Command

@@ -511,14 +511,12 @@ namespace RenlaRa.BusinessLayer
 		}
 
 		public DataTable GetDataTable() {
-			DataTable dt = this.CreateDataTable();
-			return dt;
+			return this.CreateDataTable();
 		}
 
 
 		public DataTable GetCachedTable() {
-			DataTable dt = CacheRepository.Instance.CachedDataSet[DataTable_Name];
-			return dt;
+			return CacheRepository.Instance.CachedDataSet[DataTable_Name];
 		}
 
 
