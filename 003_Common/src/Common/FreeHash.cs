@@ -172,18 +172,18 @@ namespace RenlaRa.Common
 				{
 					s_SQLDBTypeHash = new FreeHash();
 
-					s_SQLDBTypeHash.Add("binary", 7.ToString());
-					s_SQLDBTypeHash.Add("long", 0.ToString());
-					s_SQLDBTypeHash.Add("text", 12.ToString());
-					s_SQLDBTypeHash.Add("datetime", 4.ToString());
-					s_SQLDBTypeHash.Add("shortbinary", 21.ToString());
-					s_SQLDBTypeHash.Add("bit", 2.ToString());
-					s_SQLDBTypeHash.Add("int", 8.ToString());
-					s_SQLDBTypeHash.Add("double", 6.ToString());
-					s_SQLDBTypeHash.Add("byte", 20.ToString());
-					s_SQLDBTypeHash.Add("short", 16.ToString());
-					s_SQLDBTypeHash.Add("decimal", 5.ToString());
-					s_SQLDBTypeHash.Add("float", 13.ToString());
+					s_SQLDBTypeHash.Add("binary", ((int)System.Data.SqlDbType.Image).ToString());
+					s_SQLDBTypeHash.Add("long", ((int)System.Data.SqlDbType.BigInt).ToString());
+					s_SQLDBTypeHash.Add("text", ((int)System.Data.SqlDbType.NVarChar).ToString());
+					s_SQLDBTypeHash.Add("datetime", ((int)System.Data.SqlDbType.DateTime).ToString());
+					s_SQLDBTypeHash.Add("shortbinary", ((int)System.Data.SqlDbType.VarBinary).ToString());
+					s_SQLDBTypeHash.Add("bit", ((int)System.Data.SqlDbType.Bit).ToString());
+					s_SQLDBTypeHash.Add("int", ((int)System.Data.SqlDbType.Int).ToString());
+					s_SQLDBTypeHash.Add("double", ((int)System.Data.SqlDbType.Float).ToString());
+					s_SQLDBTypeHash.Add("byte", ((int)System.Data.SqlDbType.TinyInt).ToString());
+					s_SQLDBTypeHash.Add("short", ((int)System.Data.SqlDbType.SmallInt).ToString());
+					s_SQLDBTypeHash.Add("decimal", ((int)System.Data.SqlDbType.Decimal).ToString());
+					s_SQLDBTypeHash.Add("float", ((int)System.Data.SqlDbType.Real).ToString());
 
 				}
 
