@@ -1,6 +1,6 @@
 namespace RenlaRa.Logging.Configurations{
     class Keys{
         internal const string LOGGING_DIR_PATH = "LoggingDirectoryPath";
-        internal const string LOGGING_MAX_FILE_SIZE_ = "LoggingMaxFileSize";
+        internal const string LOGGING_MAX_FILE_SIZE = "LoggingMaxFileSize";
     }
 }

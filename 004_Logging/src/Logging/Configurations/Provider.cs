@@ -12,7 +12,7 @@ namespace RenlaRa.Logging.Configurations{
 		internal static int LoggingMaxFileSize{
 			get{
                 int nLoggingMaxFileSize = 0;
-                string strLoggingMaxFileSize = System.Configuration.ConfigurationSettings.AppSettings[Keys.LOGGING_MAX_FILE_SIZE_];
+                string strLoggingMaxFileSize = System.Configuration.ConfigurationSettings.AppSettings[Keys.LOGGING_MAX_FILE_SIZE];
 
                 if (!Int32.TryParse(strLoggingMaxFileSize, out nLoggingMaxFileSize)){
                     nLoggingMaxFileSize = 5000000;
