@@ -2,9 +2,9 @@ using System;
 
 namespace RenlaRa.Logging{
 	public class LoggerException:Exception{
-		public LoggerException():this("", (Exception) null){
+		public LoggerException():this("", null){
 		}
-		public LoggerException(string message):this (message, (Exception) null){
+		public LoggerException(string message):this (message, null){
 		}
 		public LoggerException(Exception innerException):this("", innerException){
 		}

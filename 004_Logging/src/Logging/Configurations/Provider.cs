@@ -4,8 +4,7 @@ namespace RenlaRa.Logging.Configurations{
 	public class Provider{
 		internal static string LoggingDirectoryPath{
 			get{
-                string strLoggingDir = System.Configuration.ConfigurationSettings.AppSettings[Keys.LOGGING_DIR_PATH];
-                return strLoggingDir;
+                return System.Configuration.ConfigurationSettings.AppSettings[Keys.LOGGING_DIR_PATH];
 			}
 		}
 

@@ -257,8 +257,6 @@ namespace Talvavo.Logging
 				sw.WriteLine(xml);
 				sw.Write(strClosingTag);
 				sw.Flush();
-
-				XmlTextWriter xw = new XmlTextWriter(Console.Out);
 			}
 			// if we have worked with a .NET exception, then turn it into a logger exception
 			if (ex != null)
