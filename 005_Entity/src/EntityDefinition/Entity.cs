@@ -491,7 +491,7 @@ namespace RenlaRa.EntityDefinition
 			XmlElement fieldsElement = ownerDocument.CreateElement(XMLSpecific.PREFIX, "fields", XMLSpecific.XMLN);
 			foreach ( object key in m_entityFieldCollection.Keys ) 
 			{
-				fieldsElement.AppendChild( ((EntityField)m_entityFieldCollection[ (string)key ]).BuildXml( ownerDocument ) );   
+				fieldsElement.AppendChild( m_entityFieldCollection[ (string)key ].BuildXml( ownerDocument ) );   
 			}
 			return fieldsElement;
 		}
@@ -504,8 +504,6 @@ namespace RenlaRa.EntityDefinition
 		public static XmlElement GetRootElement( XmlDocument ownerDocument)
 		{
 			XmlElement rootElement;
-			XmlNamespaceManager ns = new XmlNamespaceManager(ownerDocument.NameTable);
-			ns.AddNamespace("xyz", XMLSpecific.XMLN);
 
 			XmlNodeList nl = ownerDocument.GetElementsByTagName( "entities", XMLSpecific.XMLN );
 			
@@ -533,7 +531,7 @@ namespace RenlaRa.EntityDefinition
 
 			foreach ( object key in m_entityFieldCollectionChild.Keys ) 
 			{
-				EntityField entityFieldReference = ((EntityField)m_entityFieldCollectionChild[ (string)key ]);
+				EntityField entityFieldReference = m_entityFieldCollectionChild[ (string)key ];
 				string key1 = key.ToString().Substring(  entityFieldReference.Entity.Name.Length );
 				XmlNodeList xmlNodeEntityReference = childrenElement.SelectNodes( string.Format("xyz:entityReference[@name='{0}']", entityFieldReference.Entity.Name ), ns ); 
 			
@@ -566,7 +564,7 @@ namespace RenlaRa.EntityDefinition
 
 			foreach ( object key in m_entityFieldCollectionParent.Keys ) 
 			{
-				EntityField entityFieldReference = ((EntityField)m_entityFieldCollectionParent[ (string)key ]);
+				EntityField entityFieldReference = m_entityFieldCollectionParent[ (string)key ];
 				string key1 = key.ToString().Substring(  entityFieldReference.Entity.Name.Length );
 
 				XmlNodeList xmlNodeEntityReference = parentsElement.SelectNodes( string.Format("xyz:entityReference[@name='{0}']", entityFieldReference.Entity.Name ), ns );
@@ -675,7 +673,6 @@ namespace RenlaRa.EntityDefinition
 
 			XmlNamespaceManager ns = new XmlNamespaceManager( rootElement.OwnerDocument.NameTable );
 			ns.AddNamespace("xyz", XMLSpecific.XMLN);
-			XmlDocument doc = rootElement.OwnerDocument;
 
 			XmlNodeList xmlnl = rootElement.SelectNodes( "xyz:entity[@name]", ns );
 			string strNameNode;
