@@ -40,13 +40,13 @@ namespace RenlaRa.EntityDefinition
 		private string m_strDBEntityType;
 
 		public DBEntity(DataTable dt)
-			:this( dt, "table")
+			:this( dt, DBEntityType.TABLE)
 		{
 			 
 		}
 
 		private string m_strView = "";
-		public DBEntity(DataTable dt, string strDBEntityType):base( dt.TableName, "db")
+		public DBEntity(DataTable dt, string strDBEntityType):base( dt.TableName, TYPE)
 		{ 
 			if ( dt.ExtendedProperties.Contains( "AccessorName" ) )
 			{
