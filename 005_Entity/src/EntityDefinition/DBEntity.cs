@@ -178,9 +178,9 @@ namespace RenlaRa.EntityDefinition
 								DataColumn cColumn = dr.ChildColumns[intI];
 								DataColumn pColumn = dr.ParentColumns[intI];
 
-								EntityDefinition.Entity entityCollectionChild = EntityDefinition.Entity.s_entityCollectionCreated[ cColumn.Table.TableName];
+								EntityDefinition.Entity entityChild = EntityDefinition.Entity.s_entityCollectionCreated[ cColumn.Table.TableName];
 				
-								entityNode.AddChild( entityCollectionChild[ cColumn.ColumnName], pColumn.ColumnName );
+								entityNode.AddChild( entityChild[ cColumn.ColumnName], pColumn.ColumnName );
 							}
 						}
 					}
@@ -202,11 +202,11 @@ namespace RenlaRa.EntityDefinition
 						{
 							for ( int intI = 0; intI < dr.ParentColumns.Length; intI++ )
 							{
-								DataColumn column = dr.ParentColumns[intI];
-								DataColumn columnParent = dr.ChildColumns[intI];
+								DataColumn pColumn = dr.ParentColumns[intI];
+								DataColumn cColumn = dr.ChildColumns[intI];
  
-								EntityDefinition.Entity entityCollectionChild = EntityDefinition.Entity.s_entityCollectionCreated[ column.Table.TableName];
-								entityNode.AddParent( entityCollectionChild[ column.ColumnName], columnParent.ColumnName );
+								EntityDefinition.Entity entityParent = EntityDefinition.Entity.s_entityCollectionCreated[ pColumn.Table.TableName];
+								entityNode.AddParent( entityParent[ pColumn.ColumnName], cColumn.ColumnName );
 							}
 						}
 					}

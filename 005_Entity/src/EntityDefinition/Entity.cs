@@ -532,7 +532,7 @@ namespace RenlaRa.EntityDefinition
 			foreach ( object key in m_entityFieldCollectionChild.Keys ) 
 			{
 				EntityField entityFieldReference = m_entityFieldCollectionChild[ (string)key ];
-				string key1 = key.ToString().Substring(  entityFieldReference.Entity.Name.Length );
+				string strNativeColumn = key.ToString().Substring(  entityFieldReference.Entity.Name.Length );
 				XmlNodeList xmlNodeEntityReference = childrenElement.SelectNodes( string.Format("xyz:entityReference[@name='{0}']", entityFieldReference.Entity.Name ), ns ); 
 			
 				XmlElement entityElementkeyed = null;
@@ -543,11 +543,11 @@ namespace RenlaRa.EntityDefinition
 				}
 				if ( entityElementkeyed == null )
 				{
-					childrenElement.AppendChild( GetEntityReferenceElement(ownerDocument, key1, entityFieldReference ) );
+					childrenElement.AppendChild( GetEntityReferenceElement(ownerDocument, strNativeColumn, entityFieldReference ) );
 				}
 				else
 				{	
-					this.AddElementRelationalFieldsToEntityReferenceElement( ownerDocument, key1, entityFieldReference, entityElementkeyed );
+					this.AddElementRelationalFieldsToEntityReferenceElement( ownerDocument, strNativeColumn, entityFieldReference, entityElementkeyed );
 				}
 			}
 
@@ -565,7 +565,7 @@ namespace RenlaRa.EntityDefinition
 			foreach ( object key in m_entityFieldCollectionParent.Keys ) 
 			{
 				EntityField entityFieldReference = m_entityFieldCollectionParent[ (string)key ];
-				string key1 = key.ToString().Substring(  entityFieldReference.Entity.Name.Length );
+				string strNativeColumn = key.ToString().Substring(  entityFieldReference.Entity.Name.Length );
 
 				XmlNodeList xmlNodeEntityReference = parentsElement.SelectNodes( string.Format("xyz:entityReference[@name='{0}']", entityFieldReference.Entity.Name ), ns );
 			
@@ -577,11 +577,11 @@ namespace RenlaRa.EntityDefinition
 				}
 				if ( entityElementkeyed == null )
 				{
-					parentsElement.AppendChild( this.GetEntityReferenceElement(ownerDocument, key1,entityFieldReference) );
+					parentsElement.AppendChild( this.GetEntityReferenceElement(ownerDocument, strNativeColumn,entityFieldReference) );
 				}
 				else
 				{	
-					this.AddElementRelationalFieldsToEntityReferenceElement( ownerDocument, key1, entityFieldReference, entityElementkeyed );
+					this.AddElementRelationalFieldsToEntityReferenceElement( ownerDocument, strNativeColumn, entityFieldReference, entityElementkeyed );
 				}
 			}
 
