@@ -45,7 +45,7 @@ namespace RenlaRa.EntityDefinitionGenerator
 						PopulateStringBuildersWithCustomCode(sbCustomCodeForObject,sbCustomCodeForCollection,fileStream);
 						fileStream.Close();
 						fileStream				= GetFileStream(strClassName,dirOutput,true);
-						StreamWriter xsltWriter	= new StreamWriter((System.IO.Stream)fileStream); 
+						StreamWriter xsltWriter	= new StreamWriter(fileStream); 
 
 						XsltArgumentList args	= new XsltArgumentList();
 						args.AddParam("space",""," ");
@@ -105,7 +105,7 @@ namespace RenlaRa.EntityDefinitionGenerator
 					xslt.Load(strStyleSheetPath);
 
 					fileStream				= File.Open(strProviderPath,FileMode.Create);
-					StreamWriter	xsltWriter		= new StreamWriter((System.IO.Stream)fileStream); 
+					StreamWriter	xsltWriter		= new StreamWriter(fileStream); 
 
 					XsltArgumentList args	= new XsltArgumentList();
 					args.AddParam("space",""," ");

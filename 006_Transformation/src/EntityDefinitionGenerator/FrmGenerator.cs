@@ -315,7 +315,7 @@ namespace RenlaRa.EntityDefinitionGenerator
 
 					if(nlstEntitiesInDef.Count == 0)
 					{
-						xelEntInDef = (XmlElement)xmlDocCust.CreateElement(EntityDP.XMLSpecific.PREFIX, "entity", EntityDP.XMLSpecific.XMLN);
+						xelEntInDef = xmlDocCust.CreateElement(EntityDP.XMLSpecific.PREFIX, "entity", EntityDP.XMLSpecific.XMLN);
 						xelRoot.AppendChild(xelEntInDef);
 
 						xAttrib = xmlDocCust.CreateAttribute("name");
@@ -326,13 +326,13 @@ namespace RenlaRa.EntityDefinitionGenerator
 						xAttrib.InnerText = String.Empty;
 						xelEntInDef.Attributes.Append(xAttrib);
 
-						xelFieldsInDef = (XmlElement)xmlDocCust.CreateElement(EntityDP.XMLSpecific.PREFIX, "fields", EntityDP.XMLSpecific.XMLN);
+						xelFieldsInDef = xmlDocCust.CreateElement(EntityDP.XMLSpecific.PREFIX, "fields", EntityDP.XMLSpecific.XMLN);
 						xelEntInDef.AppendChild(xelFieldsInDef);
 					}
 					else
 					{
-						xelEntInDef = (XmlElement)nlstEntitiesInDef[0] as XmlElement;
-						xelFieldsInDef = (XmlElement)xelEntInDef.GetElementsByTagName("fields", EntityDP.XMLSpecific.XMLN)[0] as XmlElement;
+						xelEntInDef = (XmlElement)nlstEntitiesInDef[0];
+						xelFieldsInDef = (XmlElement)xelEntInDef.GetElementsByTagName("fields", EntityDP.XMLSpecific.XMLN)[0];
 					}
 
 					foreach(XmlElement xelFld in xelEnt.GetElementsByTagName("field", EntityDP.XMLSpecific.XMLN))
@@ -343,7 +343,7 @@ namespace RenlaRa.EntityDefinitionGenerator
 	
 						if(nlstFieldsInDef.Count == 0)
 						{
-							XmlElement xelFldInDef = (XmlElement)xmlDocCust.CreateElement(EntityDP.XMLSpecific.PREFIX, "field", EntityDP.XMLSpecific.XMLN);
+							XmlElement xelFldInDef = xmlDocCust.CreateElement(EntityDP.XMLSpecific.PREFIX, "field", EntityDP.XMLSpecific.XMLN);
 							xelFieldsInDef.AppendChild(xelFldInDef);
 
 							xAttrib = xmlDocCust.CreateAttribute("name");

@@ -1,4 +1,3 @@
-using System;
 using System.Configuration;
 
 namespace RenlaRa.EntityDefinitionGenerator.Configurations 
@@ -10,7 +9,7 @@ namespace RenlaRa.EntityDefinitionGenerator.Configurations
 		{
 			get 
 			{
-				string path = (String)ConfigurationSettings.AppSettings["ClassesDirectoryPath"];
+				string path = ConfigurationSettings.AppSettings["ClassesDirectoryPath"];
 				return path;
 			}
 		}
@@ -19,7 +18,7 @@ namespace RenlaRa.EntityDefinitionGenerator.Configurations
 		{
 			get 
 			{
-				string path = (String)ConfigurationSettings.AppSettings["EntityCustomizedPath"];
+				string path = ConfigurationSettings.AppSettings["EntityCustomizedPath"];
 				return path;
 			}
 		}			
@@ -28,7 +27,7 @@ namespace RenlaRa.EntityDefinitionGenerator.Configurations
 		{
 			get
 			{
-				string path = (String)ConfigurationSettings.AppSettings["StyleSheetPath"];
+				string path = ConfigurationSettings.AppSettings["StyleSheetPath"];
 				return path;
 			}
 		}
@@ -55,7 +54,7 @@ namespace RenlaRa.EntityDefinitionGenerator.Configurations
 		{
 			get
 			{
-				string path = (String)ConfigurationSettings.AppSettings["XtraCodePath"];
+				string path = ConfigurationSettings.AppSettings["XtraCodePath"];
 				return path;
 			}
 		}
@@ -64,7 +63,7 @@ namespace RenlaRa.EntityDefinitionGenerator.Configurations
 		{
 			get
 			{
-				string path = (String)ConfigurationSettings.AppSettings["XtraCodeStyleSheetPath"];
+				string path = ConfigurationSettings.AppSettings["XtraCodeStyleSheetPath"];
 				return path;
 			}
 		}
