@@ -88,7 +88,6 @@ namespace RenlaRa.EntityDefinitionGenerator
 		/// </summary>
 		internal static void CreateClasses()
 		{
-			string entityDefinitionPath = RenlaRa.EntityDefinition.Configurations.Provider.EntityDefinitionPath;
 			string classesDir = RenlaRa.EntityDefinitionGenerator.Configurations.Provider.ClassesDirectoryPath;
 			string classestyleShtPath = RenlaRa.EntityDefinitionGenerator.Configurations.Provider.StyleSheetPath;
 
@@ -108,7 +107,6 @@ namespace RenlaRa.EntityDefinitionGenerator
 		/// </summary>
 		internal static void CreateXtraCodeClass()
 		{
-			string entityDefinitionPath		= RenlaRa.EntityDefinition.Configurations.Provider.EntityDefinitionPath;
 			string collprovStyleShtPath		= Configurations.Provider.XtraCodeStyleSheetPath;
 			XmlDocument entityDef			= UserInterface.GetEntityDefinitionDocument();
 			Entity.ExtendXml(entityDef.DocumentElement);

@@ -9,8 +9,7 @@ namespace RenlaRa.EntityDefinitionGenerator.Configurations
 		{
 			get 
 			{
-				string path = ConfigurationSettings.AppSettings["ClassesDirectoryPath"];
-				return path;
+				return ConfigurationSettings.AppSettings["ClassesDirectoryPath"];
 			}
 		}
 			
@@ -18,8 +17,7 @@ namespace RenlaRa.EntityDefinitionGenerator.Configurations
 		{
 			get 
 			{
-				string path = ConfigurationSettings.AppSettings["EntityCustomizedPath"];
-				return path;
+				return ConfigurationSettings.AppSettings["EntityCustomizedPath"];
 			}
 		}			
 		
@@ -27,8 +25,7 @@ namespace RenlaRa.EntityDefinitionGenerator.Configurations
 		{
 			get
 			{
-				string path = ConfigurationSettings.AppSettings["StyleSheetPath"];
-				return path;
+				return ConfigurationSettings.AppSettings["StyleSheetPath"];
 			}
 		}
 		
@@ -36,8 +33,7 @@ namespace RenlaRa.EntityDefinitionGenerator.Configurations
 		{
 			get
 			{
-				string val = ConfigurationSettings.AppSettings["Namespace"];
-				return val;
+				return ConfigurationSettings.AppSettings["Namespace"];
 			}
 		}
 		
@@ -45,8 +41,7 @@ namespace RenlaRa.EntityDefinitionGenerator.Configurations
 		{
 			get
 			{
-				string val = ConfigurationSettings.AppSettings["XtraCodeNamespace"];
-				return val;
+				return ConfigurationSettings.AppSettings["XtraCodeNamespace"];
 			}
 		}
 		
@@ -54,8 +49,7 @@ namespace RenlaRa.EntityDefinitionGenerator.Configurations
 		{
 			get
 			{
-				string path = ConfigurationSettings.AppSettings["XtraCodePath"];
-				return path;
+				return ConfigurationSettings.AppSettings["XtraCodePath"];
 			}
 		}
 		
@@ -63,8 +57,7 @@ namespace RenlaRa.EntityDefinitionGenerator.Configurations
 		{
 			get
 			{
-				string path = ConfigurationSettings.AppSettings["XtraCodeStyleSheetPath"];
-				return path;
+				return ConfigurationSettings.AppSettings["XtraCodeStyleSheetPath"];
 			}
 		}
 		
@@ -72,8 +65,7 @@ namespace RenlaRa.EntityDefinitionGenerator.Configurations
 		{
 			get
 			{
-				string val = ConfigurationSettings.AppSettings["XtraCodeClassName"];
-				return val;
+				return ConfigurationSettings.AppSettings["XtraCodeClassName"];
 			}
 		}
 		#endregion
