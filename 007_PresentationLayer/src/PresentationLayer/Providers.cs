@@ -16,7 +16,7 @@ namespace RenlaRa.PresentationLayer
 		{
 			get
 			{
-				string val = ConfigurationManager.AppSettings["ExportTemplateFilePath"];
+				string val = ConfigurationManager.AppSettings[Keys.EXPORT_TEMPLATE_FILE_PATH];
 
 				if (val == null || val == String.Empty)
 				{
@@ -31,7 +31,7 @@ namespace RenlaRa.PresentationLayer
 		{
 			get
 			{
-				string val = ConfigurationManager.AppSettings["ExportStyleSheetPath"];
+				string val = ConfigurationManager.AppSettings[Keys.EXPORT_STYLE_SHEET_PATH];
 
 				if (val == null || val == String.Empty)
 				{
@@ -46,7 +46,7 @@ namespace RenlaRa.PresentationLayer
 		{
 			get
 			{
-				string val = ConfigurationManager.AppSettings["NumberOfDisplayPages"];
+				string val = ConfigurationManager.AppSettings[Keys.NUMBER_OF_DISPLAY_PAGES];
 
 				int num = 0;
 
@@ -63,7 +63,7 @@ namespace RenlaRa.PresentationLayer
 		{
 			get
 			{
-				string val = ConfigurationManager.AppSettings["PageSizesList"];
+				string val = ConfigurationManager.AppSettings[Keys.PAGE_SIZES_LIST];
 
                 if (val == null || val == String.Empty)
                 {
