@@ -107,7 +107,7 @@ namespace RenlaRa.PresentationLayer
 				string returnValueHandler = string.Empty;
 				if (!(Request.QueryString["OpenerHandler"] is null))
 				{
-					returnValueHandler = Request.QueryString["OpenerHandler"].ToString();
+					returnValueHandler = Request.QueryString["OpenerHandler"];
 				}
 				else
 				{
@@ -322,7 +322,7 @@ namespace RenlaRa.PresentationLayer
 			Control headerColumnControl = null;
 			if (!string.IsNullOrEmpty(sortExpressionSource))
 			{
-				headerColumnControl = rowControl.FindControl(this.sortExpressionSource) as Control;
+				headerColumnControl = rowControl.FindControl(this.sortExpressionSource);
 			}
 			else if (!string.IsNullOrEmpty(boll.SortedBy))
 			{

@@ -374,7 +374,7 @@ namespace RenlaRa.PresentationLayer
                         tc = tc2;
 
                     tc.RowSpan = numTableRows;
-                    tbl.Rows[0].Cells.AddAt(tbl.Rows[0].Cells.GetCellIndex((TableCell)toAppendTo) + 1, tc);
+                    tbl.Rows[0].Cells.AddAt(tbl.Rows[0].Cells.GetCellIndex(toAppendTo) + 1, tc);
                 }
 
             }
