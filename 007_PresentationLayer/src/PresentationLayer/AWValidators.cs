@@ -28,7 +28,6 @@ namespace RenlaRa.PresentationLayer
 
         protected override bool EvaluateIsValid()
         {
-            bool valid = false;
             string str = string.Empty;
 
             Control ctrl = this.FindControl(this.ControlToValidate);
@@ -41,9 +40,7 @@ namespace RenlaRa.PresentationLayer
                 str = ((DropDownList)ctrl).SelectedValue;
             }
 
-            valid = str != string.Empty;
-
-            return valid;
+            return str != string.Empty;
         }
 
     }
@@ -94,7 +91,6 @@ namespace RenlaRa.PresentationLayer
 
         protected override bool EvaluateIsValid()
         {
-            bool valid = false;
             string str = string.Empty;
             string strVal = string.Empty;
 
@@ -127,9 +123,7 @@ namespace RenlaRa.PresentationLayer
             }
             
 
-            valid = str == strVal;
-
-            return valid;
+            return str == strVal;
         }
     }
 }

@@ -71,9 +71,7 @@ namespace RenlaRa.PresentationLayer
 		{
 			get
 			{
-				bool isUpdate = false;
-				isUpdate = (this.Request.QueryString["Update"] == "true" ? true : false);
-				return isUpdate;
+				return this.Request.QueryString["Update"] == "true";
 			}
 		}
 
