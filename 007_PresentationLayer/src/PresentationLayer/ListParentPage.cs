@@ -161,15 +161,15 @@ namespace RenlaRa.PresentationLayer
 					BusinessObjectCollection bol = this.GetBOCollectionForList();
 					bol.Refresh();
 
-					foreach (string allKeys in Request.QueryString.AllKeys)
+					foreach (string key in Request.QueryString.AllKeys)
 					{
 						bool isFilter = false;
 						string propertyName;
 
-						propertyName = StringProcessor.LeftTrim(allKeys, "f_", out isFilter);
+						propertyName = StringProcessor.LeftTrim(key, "f_", out isFilter);
 						if (isFilter)
 						{
-							bol[propertyName] = Request.QueryString[allKeys];
+							bol[propertyName] = Request.QueryString[key];
 						}
 
 					}
