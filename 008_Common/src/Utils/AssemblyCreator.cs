@@ -94,7 +94,6 @@ namespace RenlaRa.Utils
 		
 		public static Assembly CreateAssembly( string sourceFileName, string outputAssemblyName )
 		{
-			StringBuilder		sb		= null;
 			FileStream			fs		= null;
 			
 			try
@@ -106,9 +105,7 @@ namespace RenlaRa.Utils
 				throw Logger.Write( string.Format( "Unable to open the the file '{0}'", sourceFileName ), ex );
 			}
 			
-			sb = FileUtil.ReadStreamData( fs );
-					
-			return CreateAssembly( sb, outputAssemblyName );
+			return CreateAssembly( FileUtil.ReadStreamData( fs ), outputAssemblyName );
 		}
 	}
 }

@@ -127,9 +127,7 @@ namespace RenlaRa.Utils
 
 		public static FileInfo GetFileInfo( string fileName, DirectoryInfo dirInfo )
 		{
-			FileInfo fileInfo = new FileInfo( Path.Combine( dirInfo.FullName, fileName ) );
-
-			return fileInfo;
+			return new FileInfo( Path.Combine( dirInfo.FullName, fileName ) );
 		}
 		
 		/// <summary>
@@ -163,8 +161,7 @@ namespace RenlaRa.Utils
 		{
 			if( subfolder == null || subfolder.Trim() == string.Empty )
 				return fileInfo;
-			FileInfo newFileInfo = new FileInfo( Path.Combine( fileInfo.DirectoryName, subfolder, fileInfo.Name ) );
-			return newFileInfo;
+			return new FileInfo( Path.Combine( fileInfo.DirectoryName, subfolder, fileInfo.Name ) );
 		}
 	}
 }

@@ -16,8 +16,7 @@ namespace RenlaRa.Utils
 		{
 			XmlNamespaceManager nsmgr = new XmlNamespaceManager(xmlElement.OwnerDocument.NameTable);
 			nsmgr.AddNamespace( prefix , xmlNamespace );
-			XmlNodeList nodes = xmlElement.SelectNodes( xPath, nsmgr );
-			return nodes;
+			return xmlElement.SelectNodes( xPath, nsmgr );
 		}
 
 		/// <summary>

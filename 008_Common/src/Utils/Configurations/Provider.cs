@@ -49,9 +49,7 @@ namespace RenlaRa.Utils.Configurations
 
 		private static string GetValue( string appKey )
 		{
-			string val = ConfigurationSettings.AppSettings[ appKey ];
-			
-			return val;
+			return ConfigurationSettings.AppSettings[ appKey ];
 		}
 	}
 }
