@@ -12,7 +12,7 @@ using Xunit;
 namespace RenlaRa.Tests
 {
     /// <summary>
-    /// Jobs 7 to 13 of the back-end parts on the demo schema, through the generated classes as the example joins them.
+    /// The jobs of the back-end parts on the demo schema, through the generated classes as the example joins them.
     /// </summary>
     public class BackEndJobsTests
     {
