@@ -7,7 +7,7 @@ using Xunit;
 namespace RenlaRa.Tests
 {
     /// <summary>
-    /// Job 14: the daily XML log, each setting in a domain of its own.
+    /// The daily XML log, each setting in a domain of its own.
     /// </summary>
     public class LoggingTests
     {
