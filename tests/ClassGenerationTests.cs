@@ -14,7 +14,7 @@ using Xunit;
 namespace RenlaRa.Tests
 {
     /// <summary>
-    /// Jobs 4 and 5: business classes and the collection provider from the demo schema's entity definition.
+    /// Business classes and the collection provider from the demo schema's entity definition.
     /// </summary>
     public class ClassGenerationTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 namespace RenlaRa.Tests
 {
     /// <summary>
-    /// Jobs 1 to 3 of the generator, through the code FrmGenerator runs, against the demo schema.
+    /// The generator's start, selection and generation, through the code FrmGenerator runs, against the demo schema.
     /// </summary>
     public class GeneratorJobsTests
     {
