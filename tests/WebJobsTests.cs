@@ -9,7 +9,7 @@ using Xunit;
 namespace RenlaRa.Tests
 {
     /// <summary>
-    /// Job 17 through the running web example (scripts/web.sh serves it where scripts/web.conf says).
+    /// The presentation layer through the running web example (scripts/web.sh serves it where scripts/web.conf says).
     /// </summary>
     public class WebJobsTests
     {
