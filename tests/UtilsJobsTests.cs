@@ -10,7 +10,7 @@ using Xunit;
 namespace RenlaRa.Tests
 {
     /// <summary>
-    /// Job 15: the utils, with the date formats of the test configuration (yyyy-MM-dd, HH:mm).
+    /// The utils, with the date formats of the test configuration (yyyy-MM-dd, HH:mm).
     /// </summary>
     public class UtilsJobsTests
     {
