@@ -517,7 +517,7 @@ namespace RenlaRa.DataAccessLayer
             string conditionSeperator = "";
             for (int i = 0; i < cmd.Parameters.Count; i++)
             {
-                IDataParameter dataParam = ((IList)cmd.Parameters)[i] as IDataParameter;
+                IDataParameter dataParam = cmd.Parameters[i] as IDataParameter;
                 FieldInfo fi = m_fields[dataParam.SourceColumn];
 
                 if (dataParam.SourceVersion == DataRowVersion.Current)

@@ -141,7 +141,7 @@ select rc.CONSTRAINT_SCHEMA as 'DatabaseName', rc.CONSTRAINT_NAME as 'FK_NAME'
             {
                 if (e.Errors == null)
                 {
-                    MySqlCommand select = commandCollectingData.SelectCommand as MySqlCommand;
+                    MySqlCommand select = commandCollectingData.SelectCommand;
 
                     string strCommandText = e.Command.CommandText;
 

@@ -183,17 +183,17 @@ namespace RenlaRa.DataAccessLayer.Services
 
                 command = accessor.GetPopulatedCommand(transactionBased);
                 Utils.DataAccessorUtil.MakeCloneOfCommand(adapter.InsertCommand, command);
-                ((IDbDataAdapter)dataAdapter).InsertCommand = command;
+                dataAdapter.InsertCommand = command;
 
                 command = accessor.GetPopulatedCommand(transactionBased);
                 Utils.DataAccessorUtil.MakeCloneOfCommand(adapter.DeleteCommand, command);
-                ((IDbDataAdapter)dataAdapter).DeleteCommand = command;
+                dataAdapter.DeleteCommand = command;
 
                 command = accessor.GetPopulatedCommand(transactionBased);
                 Utils.DataAccessorUtil.MakeCloneOfCommand(adapter.UpdateCommand, command);
-                ((IDbDataAdapter)dataAdapter).UpdateCommand = command;
+                dataAdapter.UpdateCommand = command;
 
-                ((IDbDataAdapter)dataAdapter).Update(ds);
+                dataAdapter.Update(ds);
 
                 return ds;
             }
@@ -256,9 +256,9 @@ namespace RenlaRa.DataAccessLayer.Services
 
                 command = accessor.GetPopulatedCommand(transactionBased);
                 Utils.DataAccessorUtil.MakeCloneOfCommand(adapter.SelectCommand, command);
-                ((IDbDataAdapter)dataAdapter).SelectCommand = command;
+                dataAdapter.SelectCommand = command;
 
-                ((IDbDataAdapter)dataAdapter).Fill(ds);
+                dataAdapter.Fill(ds);
 
                 return ds;
             }
