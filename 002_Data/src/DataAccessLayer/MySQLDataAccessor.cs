@@ -55,9 +55,7 @@ namespace RenlaRa.DataAccessLayer
 
         public override IDataParameter GetParameter(string name, string type)
         {
-            MySqlParameter parameter = new MySqlParameter(name, (MySqlDbType) int.Parse(FreeHash.MYSQLDBType[type]), 0);
-
-            return parameter;
+            return new MySqlParameter(name, (MySqlDbType) int.Parse(FreeHash.MYSQLDBType[type]), 0);
         }
 
         protected override IDbConnection CreateConnection()
@@ -182,10 +180,8 @@ select rc.CONSTRAINT_SCHEMA as 'DatabaseName', rc.CONSTRAINT_NAME as 'FK_NAME'
             long endRow = (pageNumber * pageSize);
             long startRow = endRow - pageSize + 1;
 
-            string strQuery = string.Format(@"{0} order by {1} 
+            return string.Format(@"{0} order by {1} 
                    limit {2},{3}; ", selectQuery, sortedBy.Replace(",", sortingOrder + ",") + sortingOrder, startRow - 1, pageSize);
-
-            return strQuery; 
 
         }
     }

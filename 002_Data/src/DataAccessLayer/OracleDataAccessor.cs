@@ -104,9 +104,7 @@ namespace RenlaRa.DataAccessLayer
 
         public override IDataParameter GetParameter(string name, string type)
         {
-            System.Data.OracleClient.OracleParameter oParameter =
-                new System.Data.OracleClient.OracleParameter(name, (System.Data.OracleClient.OracleType) int.Parse(FreeHash.OracleDBType[type]), 0);
-            return oParameter;
+            return new System.Data.OracleClient.OracleParameter(name, (System.Data.OracleClient.OracleType) int.Parse(FreeHash.OracleDBType[type]), 0);
         }
 
         protected override IDbConnection CreateConnection()
@@ -229,15 +227,13 @@ namespace RenlaRa.DataAccessLayer
             string sqlQuery = string.Format("{0} order by {1} ", 
                 selectQuery, (sortedBy.Replace(",", descOrder + ",") + descOrder));
 
-            string query2 = string.Format(@"Select * from 
+            return string.Format(@"Select * from 
                 (
                     select query1.*,rownum as row_num from
                     (
                         {0}
                     ) query1
                 ) where row_num >= {1} and row_num <= {2}", sqlQuery, stopRecordNo, startRecordNo);
-
-            return query2;
         }
     }
 }

@@ -105,8 +105,7 @@ and fkconsColunms.ORDINAL_POSITION = pkconsColunms.ORDINAL_POSITION");
 
 		public override IDataParameter GetParameter(string name, string type)
 		{
-			IDataParameter parameter = new SqlCeParameter(name,(System.Data.SqlDbType)Int32.Parse(FreeHash.SQLDBType[type]),0);
-			return parameter;
+			return new SqlCeParameter(name,(System.Data.SqlDbType)Int32.Parse(FreeHash.SQLDBType[type]),0);
 		}
 
 		protected	override IDbConnection CreateConnection()

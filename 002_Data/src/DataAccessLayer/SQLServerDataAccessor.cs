@@ -96,9 +96,7 @@ namespace RenlaRa.DataAccessLayer
 
         public override IDataParameter GetParameter(string name, string type)
         {
-            System.Data.SqlClient.SqlParameter oParameter = 
-                new System.Data.SqlClient.SqlParameter(name, (System.Data.SqlDbType)int.Parse(FreeHash.SQLDBType[type]), 0);
-            return oParameter;
+            return new System.Data.SqlClient.SqlParameter(name, (System.Data.SqlDbType)int.Parse(FreeHash.SQLDBType[type]), 0);
         }
 
         protected override IDbConnection CreateConnection()
@@ -183,10 +181,8 @@ namespace RenlaRa.DataAccessLayer
             string query2 = string.Format("Select Top {0} * from ({1}) as firstQuery order by {2} ", lastPageSize, sqlQuery,
                 (sortedBy.Replace(",", ascOrder + ",") + ascOrder));
 
-            string query3 = string.Format("Select Top {0} * from ({1}) as secondQuery order by {2} ", pageSize, query2,
+            return string.Format("Select Top {0} * from ({1}) as secondQuery order by {2} ", pageSize, query2,
                 (sortedBy.Replace(",", descOrder + ",") + descOrder));
-
-            return query3;
         }
     }
 }

@@ -32,8 +32,7 @@ namespace RenlaRa.DataAccessLayer {
 		/// <param name="behavior"><see cref="CommandBehavior"/></param>
 		public IDataReader ExecuteReader(CommandBehavior behavior) {
 			this.ValidateConnection();
-			ServiceDataReader sd = this.accessor.ServiceClient.ExecuteReader(this, this.accessor.MappedAccessorName,false);
-			return sd;
+			return this.accessor.ServiceClient.ExecuteReader(this, this.accessor.MappedAccessorName,false);
 		}
 		/// <summary>Gets the <see cref="IDataReader"/>object</summary>
 		IDataReader IDbCommand.ExecuteReader() {
@@ -70,8 +69,7 @@ namespace RenlaRa.DataAccessLayer {
 
 		/// <summary>Return commands specific default parameters</summary>
 		public IDbDataParameter CreateParameter() {
-			ServiceParameter p = new ServiceParameter();
-			return p;
+			return new ServiceParameter();
 		}
 		private System.Data.UpdateRowSource updatedRowSource = System.Data.UpdateRowSource.Both;
 

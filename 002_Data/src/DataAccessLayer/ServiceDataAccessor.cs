@@ -82,32 +82,24 @@ namespace RenlaRa.DataAccessLayer
 
         public override IDbCommand CreateCommand()
         {
-            var cmd = new ServiceCommand(this);
-
-            return cmd;
+            return new ServiceCommand(this);
         }
 
         internal override IDbDataAdapter CreateDataAdapter()
         {
-            var adapter = new ServiceDataAdapter(this);
-
-            return adapter;
+            return new ServiceDataAdapter(this);
         }
 
         public override IDataParameter GetParameter(string name, string type)
         {
             var parameter = serverAccessor.GetParameter(name, type);
 
-            var p = new ServiceParameter(name, parameter.DbType);
-
-            return p;
+            return new ServiceParameter(name, parameter.DbType);
         }
 
         protected override IDbConnection CreateConnection()
         {
-            ServiceConnection connection = new ServiceConnection(this);
-
-            return connection;
+            return new ServiceConnection(this);
         }
 
         public override string GetEnclosedDbObject(string dbObjectName)

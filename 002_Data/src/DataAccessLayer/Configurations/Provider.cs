@@ -21,8 +21,7 @@ namespace RenlaRa.DataAccessLayer.Configurations
         {
             get
             {
-                var xmlPath = ConfigurationSettings.AppSettings[Keys.CONNECTIONS_PATH];
-                return xmlPath;
+                return ConfigurationSettings.AppSettings[Keys.CONNECTIONS_PATH];
 
             }
         }
@@ -30,8 +29,7 @@ namespace RenlaRa.DataAccessLayer.Configurations
         {
             get
             {
-                var tokenTableName = ConfigurationSettings.AppSettings[Keys.TOKEN_TABLE_NAME];
-                return tokenTableName;
+                return ConfigurationSettings.AppSettings[Keys.TOKEN_TABLE_NAME];
 
             }
         }
@@ -39,8 +37,7 @@ namespace RenlaRa.DataAccessLayer.Configurations
         {
             get
             {
-                var tokenIdField = ConfigurationSettings.AppSettings[Keys.TOKEN_ID_FIELD];
-                return tokenIdField;
+                return ConfigurationSettings.AppSettings[Keys.TOKEN_ID_FIELD];
 
             }
         }
@@ -48,8 +45,7 @@ namespace RenlaRa.DataAccessLayer.Configurations
         {
             get
             {
-                var tokenValueField = ConfigurationSettings.AppSettings[Keys.TOKEN_VALUE_FIELD];
-                return tokenValueField;
+                return ConfigurationSettings.AppSettings[Keys.TOKEN_VALUE_FIELD];
 
             }
         }
