@@ -374,14 +374,14 @@ namespace RenlaRa.DataAccessLayer
             {
                 ((IDataParameter)cmd.Parameters[timestampParamName]).Value = DateTime.Now;
             }
-            string setClass = "";
+            string setClause = "";
 
             foreach (IDataParameter param in cmd.Parameters)
             {
                 if (param.SourceVersion == DataRowVersion.Current)
                 {
                     if (param.Value != null)
-                        setClass += string.Format("{0} = {1} ,", m_da.GetEnclosedDbObject(param.SourceColumn), param.ParameterName);
+                        setClause += string.Format("{0} = {1} ,", m_da.GetEnclosedDbObject(param.SourceColumn), param.ParameterName);
                     else
                     {
 
@@ -392,8 +392,8 @@ namespace RenlaRa.DataAccessLayer
             }
             DeleteNotUsedParam(cmd);
 
-            if (setClass == "") return false;
-            cmd.CommandText = string.Format(m_originalCommandText, setClass.Trim(','));
+            if (setClause == "") return false;
+            cmd.CommandText = string.Format(m_originalCommandText, setClause.Trim(','));
 
             return true;
         }
@@ -534,20 +534,20 @@ namespace RenlaRa.DataAccessLayer
                         }
                         else if (fi.IsRange)
                         {
-                            string timestampParamName = m_da.GetParameterName(dataParam.SourceColumn.DBParameter());
+                            string dbParameterName = m_da.GetParameterName(dataParam.SourceColumn.DBParameter());
 
                             string eqCondParam = string.Format("{0}{1}_{2}",
-                                                                timestampParamName,
+                                                                dbParameterName,
                                                                 string.Empty,
                                                                 "Cond");
 
                             string fromCondParam = string.Format("{0}{1}_{2}",
-                                                                timestampParamName,
+                                                                dbParameterName,
                                                                 "__from",
                                                                 "Cond");
 
                             string toCondParam = string.Format("{0}{1}_{2}",
-                                                                timestampParamName,
+                                                                dbParameterName,
                                                                 "__to",
                                                                 "Cond");
 

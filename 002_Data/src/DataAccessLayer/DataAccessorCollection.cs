@@ -100,10 +100,10 @@ namespace RenlaRa.DataAccessLayer
 				{
 					try
 					{
-						Type accessorClassName = Type.GetType(String.Format("RenlaRa.DataAccessLayer.{0}DataAccessor", accessorType));
+						Type accessorClass = Type.GetType(String.Format("RenlaRa.DataAccessLayer.{0}DataAccessor", accessorType));
 
-						if (accessorClassName != null)
-                            da = Activator.CreateInstance(accessorClassName ,sAccessorName, sConnectionURL) as DataAccessor;
+						if (accessorClass != null)
+                            da = Activator.CreateInstance(accessorClass ,sAccessorName, sConnectionURL) as DataAccessor;
 
                         if (s_defaultConnectionName == null || isDefault)
                             s_defaultConnectionName = sAccessorName;

@@ -9,7 +9,7 @@ namespace RenlaRa.DataAccessLayer
         private string m_strType;
         private bool m_bIsKey;
         private bool m_bIsComputed;
-        private string m_intTokenId;
+        private string m_strTokenId;
         private bool m_bIsNative;
         private bool m_bIsRange;
         private bool m_bIsUnique;
@@ -28,7 +28,7 @@ namespace RenlaRa.DataAccessLayer
             m_strType = type;
             m_bIsKey = isKey;
             m_bIsComputed = isComputed;
-            m_intTokenId = tokenId;
+            m_strTokenId = tokenId;
             m_bIsNative = isNative;
             m_bIsRange = isRange;
             m_bIsUnique = isUnique;
@@ -46,7 +46,7 @@ namespace RenlaRa.DataAccessLayer
 
         public string TokenId
         {
-            get { return m_intTokenId; }
+            get { return m_strTokenId; }
         }
 
         public bool IsKey

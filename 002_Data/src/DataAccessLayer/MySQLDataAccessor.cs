@@ -133,13 +133,13 @@ select rc.CONSTRAINT_SCHEMA as 'DatabaseName', rc.CONSTRAINT_NAME as 'FK_NAME'
             base.Adapter_RowUpdated(sender, e);
             e.Command.CommandText = StringProcessor.RightTrim(e.Command.CommandText.Replace("/*;", ";"), "*/");
 
-            var commandCollectingData = sender as MySqlDataAdapter;
+            var mainAdapter = sender as MySqlDataAdapter;
 
-            if (e.Command == commandCollectingData.UpdateCommand || e.Command == commandCollectingData.InsertCommand)
+            if (e.Command == mainAdapter.UpdateCommand || e.Command == mainAdapter.InsertCommand)
             {
                 if (e.Errors == null)
                 {
-                    MySqlCommand select = commandCollectingData.SelectCommand;
+                    MySqlCommand select = mainAdapter.SelectCommand;
 
                     string strCommandText = e.Command.CommandText;
 
@@ -164,7 +164,7 @@ select rc.CONSTRAINT_SCHEMA as 'DatabaseName', rc.CONSTRAINT_NAME as 'FK_NAME'
                         }
                         finally
                         {
-                            commandCollectingData.SelectCommand = select;
+                            mainAdapter.SelectCommand = select;
                             e.Command.CommandText = strCommandText;
                         }
                 }
