@@ -6,7 +6,7 @@ using Xunit;
 namespace RenlaRa.Tests
 {
     /// <summary>
-    /// Job 6: the connections file and DataAccessorCollection, each case in a domain of its own.
+    /// The connections file and DataAccessorCollection, each case in a domain of its own.
     /// </summary>
     public class ConnectionsTests
     {

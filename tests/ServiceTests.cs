@@ -9,7 +9,7 @@ using Xunit;
 namespace RenlaRa.Tests
 {
     /// <summary>
-    /// Job 16, the Service accessor: DBService run as its host runs it, on the MySQL accessor "Demo", with the
+    /// The Service accessor: DBService run as its host runs it, on the MySQL accessor "Demo", with the
     /// Service* objects ServiceDataAccessor sends (Mono's WCF cannot open its channel, see the README).
     /// </summary>
     public class ServiceTests
