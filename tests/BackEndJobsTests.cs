@@ -117,11 +117,15 @@ namespace RenlaRa.Tests
             Orders existing = new Orders();
             existing.PopulateThis(DataAccessor.ExecuteFillQuery("select * from orders where OrderId = 1").Rows[0]);
             existing.Delete();
+            DACommand delete = DataAccessorCollection.DefaultAccessor.Create_DeleteDACommand(TokensCollection.TABLE_NAME, TokensCollection.FieldInfos, null);
+            delete[Tokens.TOKEN_ID + "_Cond"] = "ord_rs";
+            delete.ArrangeQuery();
 
             Assert.Equal(id, order.Paper["OrderId"]);
             Assert.Equal(0L, Convert.ToInt64(Scalar("select count(*) from orders where OrderId = " + id)));
             Assert.Equal(1L, Convert.ToInt64(Scalar("select count(*) from orders where OrderId = 1")));
             Assert.Equal(logged + 4, Unregistered());
+            Assert.EndsWith("( `Tokens`.`TokenId` = ?token_id_Cond )", delete.ClassicCommand.CommandText);
         }
 
         [Fact]

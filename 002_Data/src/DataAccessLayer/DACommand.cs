@@ -527,7 +527,7 @@ namespace RenlaRa.DataAccessLayer
                         if (fi.Type == "text")
                         {
                             sbQueryWhereClause.Append(conditionSeperator +
-                                                        String.Format("( {0}.{1} like {2} or {2} is null )",
+                                                        String.Format(m_commandAction == CommandAction.Delete ? "( {0}.{1} = {2} )" : "( {0}.{1} like {2} or {2} is null )",
                                                         m_da.GetEnclosedDbObject(dbObjectName),
                                                         m_da.GetEnclosedDbObject(fi.Name),
                                                         dataParam.ParameterName));
